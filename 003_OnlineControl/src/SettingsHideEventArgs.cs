@@ -1,0 +1,7 @@
+namespace OnlineControl {
+
+  /// <summary>
+  /// Parameterless callback with no sender or event data.
+  /// </summary>
+  public delegate void SettingsHideEventArgs();
+}
