@@ -141,7 +141,7 @@ namespace DeviceLib
                         result.Add(Values(io, count, 2, (b, i) => BitConverter.ToUInt16(b, i)));
                         break;
                     case ValueID.Uint:
-                        result.Add(Values(io, count, 4, (b, i) => BitConverter.ToInt32(b, i)));
+                        result.Add(Values(io, count, 4, (b, i) => BitConverter.ToUInt32(b, i)));
                         break;
                     case ValueID.Float:
                         result.Add(Values(io, count, 4, (b, i) => BitConverter.ToSingle(b, i)));

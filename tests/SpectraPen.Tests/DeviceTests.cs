@@ -120,7 +120,7 @@ namespace SpectraPen.Tests
             var io = new FakeIO();
             var progress = new List<int>();
             var values = io.SPC("RC1", null, p => progress.Add(p));
-            Assert.Equal(100, values[0]);
+            Assert.Equal(100u, values[0]);
             Assert.IsType<float>(values[1]);
             Assert.Equal(100, progress.Last());
         }

@@ -23,6 +23,11 @@ namespace OnlineControl.XmlParsing
             Parse(xml);
         }
 
+        public XElement GetXml()
+        {
+            throw new NotImplementedException();
+        }
+
         public void Parse(XElement xml)
         {
             // The name, caption, min, max and dataType attributes are required: a missing one

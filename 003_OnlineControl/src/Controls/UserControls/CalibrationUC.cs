@@ -4,9 +4,8 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml;
 using DeviceLib;
-using DeviceLib.Command;
+using static DeviceLib.Command;
 using DeviceLib.Unit;
-using OnlineControl.Properties;
 using log4net;
 using System.Reflection;
 

@@ -1,10 +1,9 @@
 using System;
 using System.Xml;
 using System.Windows.Forms;
-using OnlineControl.Properties;
 using DeviceLib;
 using DeviceLib.Unit;
-using DeviceLib.Command;
+using static DeviceLib.Command;
 using log4net;
 using System.Reflection;
 

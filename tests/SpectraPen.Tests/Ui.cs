@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SpectraPen.Tests
+{
+    /// <summary>
+    /// Drives WinForms under Xvfb: runs the message loop, finds controls, and answers every modal
+    /// dialog that opens (message boxes by their text), keeping what they said.
+    /// </summary>
+    public sealed class Ui : IDisposable
+    {
+        private static readonly FieldInfo MessageText = typeof(MessageBox).GetNestedType("MessageBoxForm", BindingFlags.NonPublic)
+            ?.GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+
+        private readonly System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
+        public readonly List<string> Dialogs = new List<string>();
+
+        /// <summary>
+        /// Gives the answer to a dialog; it may also fill the dialog first. The default is OK.
+        /// </summary>
+        public Func<Form, string, DialogResult> Answer = (form, text) => DialogResult.OK;
+
+        public Ui()
+        {
+            timer.Tick += (s, e) =>
+            {
+                foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToList())
+                {
+                    string text = MessageText != null && MessageText.DeclaringType.IsInstanceOfType(form) ? (string)MessageText.GetValue(form) : form.Text;
+                    Dialogs.Add(text);
+                    form.DialogResult = Answer(form, text);
+                }
+            };
+            timer.Start();
+        }
+
+        public void Dispose()
+        {
+            timer.Dispose();
+        }
+
+        public static bool Pump(Func<bool> until, int milliseconds = 30000)
+        {
+            var end = DateTime.Now.AddMilliseconds(milliseconds);
+            while (!until() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            return until();
+        }
+
+        public static IEnumerable<Control> All(Control root)
+        {
+            foreach (Control c in root.Controls)
+            {
+                yield return c;
+                foreach (var child in All(c))
+                    yield return child;
+            }
+        }
+
+        public static T Find<T>(Control root, string name = null) where T : Control
+        {
+            return All(root).OfType<T>().First(c => name == null || c.Name == name);
+        }
+
+        /// <summary>
+        /// Clicks a control as the user would, also on a tab page that is not in front.
+        /// </summary>
+        public static void Click(Control control)
+        {
+            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
+        }
+
+        public static Form Show(Control content, int width = 1000, int height = 600)
+        {
+            var form = new Form { Width = width, Height = height };
+            form.Controls.Add(content);
+            form.Show();
+            Application.DoEvents();
+            return form;
+        }
+    }
+}
