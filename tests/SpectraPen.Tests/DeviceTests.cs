@@ -9,7 +9,7 @@ using DeviceLib;
 using DeviceLib.Unit;
 using Xunit;
 
-namespace SpectraPen.Tests
+namespace Tests
 {
     public class DeviceTests
     {

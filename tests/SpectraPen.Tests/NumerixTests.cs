@@ -3,7 +3,7 @@ using Numerix;
 using Numerix.Contexts;
 using Xunit;
 
-namespace SpectraPen.Tests
+namespace Tests
 {
     public class NumerixTests
     {

@@ -11,7 +11,7 @@ using OnlineControl.Controls.UserControls;
 using OnlineControl.XmlParsing;
 using Xunit;
 
-namespace SpectraPen.Tests
+namespace Tests
 {
     public class OnlineControlTests
     {

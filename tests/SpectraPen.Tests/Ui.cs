@@ -8,7 +8,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-namespace SpectraPen.Tests
+namespace Tests
 {
     /// <summary>
     /// Drives WinForms under Xvfb: runs the message loop, finds controls, and answers every modal

@@ -232,7 +232,7 @@ namespace SpectraPen.Data
 
                     //save spectrum as it is
                     SpectrumData spectrumV2 = new SpectrumData(
-                        spectrum.ID,
+                        (TypeID)spectrum.ID,
                         spectrum.Name,
                         spectrum.IntegrationTime,
                         spectrum.DarkCurrent,

@@ -14,7 +14,6 @@ using System.Threading.Tasks;
 using System.Net.Security;
 using OnlineControl;
 using PerformOC= DeviceLib.Command;
-using SpectraPen.Unit.Data.PID;
 using Command= DeviceLib.Command;
 using DeviceLib.Unit;
 using SpectraPen.Unit.Data.ExportClasses;
@@ -60,7 +59,7 @@ namespace SpectraPen.Form
         /// <summary>
         /// The single IO instance that every Device.Get call in this form passes in.
         /// </summary>
-        private SerialIO FIO = new SerialIO();
+        private IO FIO = Program.FakeDevice ? (IO)new FakeIO() : new SerialIO();
         
         private Device device;
         /// <summary>

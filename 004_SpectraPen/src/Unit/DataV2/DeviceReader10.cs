@@ -129,7 +129,7 @@ namespace SpectraPen.Unit.DataV2
             int[] spectrum = new int[pixels];
             for (int j = 0; j < pixels; j++)
                 spectrum[j] = Util.ReadUInt16(reader);
-            return new SpectrumData(type, String.Empty, darkCurrent, reference, time, spectrum, rawData);
+            return new SpectrumData(type, String.Empty, time, darkCurrent, reference, spectrum, rawData);
         }
 
         /// <summary>
@@ -165,7 +165,7 @@ namespace SpectraPen.Unit.DataV2
             int darkCurrent = reader.ReadInt32();
             int time = reader.ReadInt32();
             for (int j = 0; j < 256; j++) spectrum[j] = Util.ReadUInt16(reader);
-            return new SpectrumData(type, String.Empty, darkCurrent, time, 0, spectrum, rawData);
+            return new SpectrumData(type, String.Empty, time, darkCurrent, 0, spectrum, rawData);
         }
         /// <summary>
         /// DarkCurrent and Reference arrive as device addresses and are replaced by their position

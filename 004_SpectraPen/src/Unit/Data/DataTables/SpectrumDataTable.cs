@@ -1,4 +1,3 @@
-using SpectraPen.Resources;
 using SpectraPen.Unit.Data.Numerix;
 using SpectraPen.Unit.DataV2;
 using System.Collections.Generic;
