@@ -18,6 +18,15 @@ namespace Tests
         private static readonly string Xml = File.ReadAllText("online.xml");
         private readonly FakeIO io = new FakeIO();
 
+        private static void WithUi(Action<Ui> test)
+        {
+            Ui.OnThread(() =>
+            {
+                using (var ui = new Ui())
+                    test(ui);
+            });
+        }
+
         private OnlineView Build()
         {
             return new OnlineView(io).Build(new XmlExtension(Xml), ';');
@@ -26,7 +35,7 @@ namespace Tests
         [Fact]
         public void BuildMakesTheTabsAndControlsOfTheDeviceXml()
         {
-            using (var ui = new Ui())
+            WithUi(ui =>
             {
                 var view = Build();
                 var tabs = Ui.All(view).OfType<TabControl>().First();
@@ -40,61 +49,67 @@ namespace Tests
                 Assert.Equal(4, Ui.All(view).OfType<TrackBar>().Count());
                 Assert.True(Ui.Find<CheckBox>(view, "led").Checked);
                 Assert.Empty(ui.Dialogs);
-            }
+            });
         }
 
         [Fact]
         public void SingleReadWaitsAndShowsThePARValue()
         {
-            using (var ui = new Ui())
-            using (var form = Ui.Show(Build()))
+            WithUi(ui =>
             {
-                Ui.Click(Ui.All(form).OfType<Button>().First(b => b.Name == "PAR"));
-                var label = Ui.All(form).OfType<Label>().First(l => l.Name == "PAR");
-                Assert.True(Ui.Pump(() => label.Text != ""), "no PAR value");
-                float value = float.Parse(label.Text);
-                Assert.InRange(value, 10000, 50000);
-                Assert.Single(Ui.Find<MeasureUC>(form, "PAR").Chart.Series[0].Points);
-                Assert.Empty(ui.Dialogs);
-            }
+                using (var form = Ui.Show(Build()))
+                {
+                    Ui.Click(Ui.All(form).OfType<Button>().First(b => b.Name == "PAR"));
+                    var label = Ui.All(form).OfType<Label>().First(l => l.Name == "PAR");
+                    Assert.True(Ui.Pump(() => label.Text != ""), "no PAR value");
+                    float value = float.Parse(label.Text);
+                    Assert.InRange(value, 10000, 50000);
+                    Assert.Single(Ui.Find<MeasureUC>(form, "PAR").Chart.Series[0].Points);
+                    Assert.Empty(ui.Dialogs);
+                }
+            });
         }
 
         [Fact]
         public void VectorReadPutsAScopeOnTheChart()
         {
-            using (var ui = new Ui())
-            using (var form = Ui.Show(Build()))
+            WithUi(ui =>
             {
-                Ui.Click(Ui.All(form).OfType<Button>().First(b => b.Name == "Irradiance"));
-                var chart = Ui.Find<MeasureUC>(form, "Irradiance").Chart;
-                Assert.True(Ui.Pump(() => chart.Series.Count == 1), "no scope series");
-                Assert.Equal(256, chart.Series[0].Points.Count);
-                Assert.Empty(ui.Dialogs);
-            }
+                using (var form = Ui.Show(Build()))
+                {
+                    Ui.Click(Ui.All(form).OfType<Button>().First(b => b.Name == "Irradiance"));
+                    var chart = Ui.Find<MeasureUC>(form, "Irradiance").Chart;
+                    Assert.True(Ui.Pump(() => chart.Series.Count == 1), "no scope series");
+                    Assert.Equal(256, chart.Series[0].Points.Count);
+                    Assert.Empty(ui.Dialogs);
+                }
+            });
         }
 
         [Fact]
         public void CalibrationGetThenSetWritesTheConstants()
         {
-            using (var ui = new Ui())
-            using (var form = Ui.Show(Build()))
+            WithUi(ui =>
             {
-                var calibration = Ui.Find<CalibrationUC>(form);
-                Ui.Click(Ui.Find<Button>(calibration, "Getbtn"));
-                var grid = Ui.Find<DataGridView>(calibration);
-                Assert.Equal(6, grid.ColumnCount);
-                Assert.Equal("1", grid.Rows[0].Cells[1].Value);
-                grid.Rows[0].Cells[1].Value = "2.5";
-                Ui.Click(Ui.Find<Button>(calibration, "Setbtn"));
-                Assert.Equal(new[] { "Constants set" }, ui.Dialogs);
-                Assert.Equal(2.5, io.SPC("RC5")[1]);
-            }
+                using (var form = Ui.Show(Build()))
+                {
+                    var calibration = Ui.Find<CalibrationUC>(form);
+                    Ui.Click(Ui.Find<Button>(calibration, "Getbtn"));
+                    var grid = Ui.Find<DataGridView>(calibration);
+                    Assert.Equal(6, grid.ColumnCount);
+                    Assert.Equal("1", grid.Rows[0].Cells[1].Value);
+                    grid.Rows[0].Cells[1].Value = "2.5";
+                    Ui.Click(Ui.Find<Button>(calibration, "Setbtn"));
+                    Assert.Equal(new[] { "Constants set" }, ui.Dialogs);
+                    Assert.Equal(2.5, io.SPC("RC5")[1]);
+                }
+            });
         }
 
         [Fact]
         public void SliderSetIsReadBackFromTheDevice()
         {
-            using (var ui = new Ui())
+            WithUi(ui =>
             {
                 var view = Build();
                 var slider = Ui.Find<TrackBar>(view, "inttime");
@@ -103,19 +118,21 @@ namespace Tests
                 Assert.Equal(250, slider.Value);
                 Assert.Equal(250u, io.SPC("RITG")[0]);
                 Assert.Empty(ui.Dialogs);
-            }
+            });
         }
 
         [Fact]
         public void ClockSyncSetsAndReadsBackTheDeviceTime()
         {
-            using (var ui = new Ui())
-            using (var form = Ui.Show(Build()))
+            WithUi(ui =>
             {
-                Ui.Click(Ui.Find<Button>(form, "Time synchronization"));
-                Assert.Equal(new[] { "Time set" }, ui.Dialogs);
-                Assert.Contains(Ui.All(form).OfType<Label>(), l => l.Name == "Time synchronizationDevice");
-            }
+                using (var form = Ui.Show(Build()))
+                {
+                    Ui.Click(Ui.Find<Button>(form, "Time synchronization"));
+                    Assert.Equal(new[] { "Time set" }, ui.Dialogs);
+                    Assert.Contains(Ui.All(form).OfType<Label>(), l => l.Name == "Time synchronizationDevice");
+                }
+            });
         }
 
         [Fact]

@@ -23,7 +23,8 @@ namespace Tests
         public readonly List<string> Dialogs = new List<string>();
 
         /// <summary>
-        /// Gives the answer to a dialog; it may also fill the dialog first. The default is OK.
+        /// Gives the answer to a dialog; it may also fill the dialog or click one of its buttons
+        /// (and answer None). The default is OK.
         /// </summary>
         public Func<Form, string, DialogResult> Answer = (form, text) => DialogResult.OK;
 
@@ -35,7 +36,9 @@ namespace Tests
                 {
                     string text = MessageText != null && MessageText.DeclaringType.IsInstanceOfType(form) ? (string)MessageText.GetValue(form) : form.Text;
                     Dialogs.Add(text);
-                    form.DialogResult = Answer(form, text);
+                    var answer = Answer(form, text);
+                    if (answer != DialogResult.None)
+                        form.DialogResult = answer;
                 }
             };
             timer.Start();
@@ -44,6 +47,61 @@ namespace Tests
         public void Dispose()
         {
             timer.Dispose();
+        }
+
+        private static readonly System.Collections.Concurrent.BlockingCollection<Action> Work = new System.Collections.Concurrent.BlockingCollection<Action>();
+
+        /// <summary>
+        /// Runs the action on the one thread that shows windows (Mono ties WinForms' own
+        /// synchronization context to the first such thread) and passes on what failed there.
+        /// </summary>
+        public static void OnThread(Action action)
+        {
+            lock (Work)
+            {
+                if (UiThread == null)
+                {
+                    UiThread = new Thread(() =>
+                    {
+                        foreach (var work in Work.GetConsumingEnumerable())
+                            work();
+                    }) { IsBackground = true };
+                    UiThread.SetApartmentState(ApartmentState.STA);
+                    UiThread.Start();
+                }
+            }
+            Exception failure = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                Work.Add(() =>
+                {
+                    try
+                    {
+                        action();
+                    }
+                    catch (Exception e)
+                    {
+                        failure = e;
+                    }
+                    done.Set();
+                });
+                done.Wait();
+            }
+            if (failure != null)
+                throw new TargetInvocationException(failure.Message, failure);
+        }
+
+        private static Thread UiThread;
+
+        /// <summary>
+        /// The main window names its thread, which Mono allows once per thread; this forgets the
+        /// name so the next window can set it again.
+        /// </summary>
+        public static void ForgetThreadName()
+        {
+            var thread = typeof(Thread).GetField("internal_thread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Thread.CurrentThread);
+            var flags = thread.GetType().GetField("flags", BindingFlags.NonPublic | BindingFlags.Instance);
+            flags.SetValue(thread, new IntPtr(((IntPtr)flags.GetValue(thread)).ToInt64() & ~2L)); // the "name set" flag
         }
 
         public static bool Pump(Func<bool> until, int milliseconds = 30000)
