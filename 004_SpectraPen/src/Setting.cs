@@ -72,7 +72,12 @@ namespace SpectraPen
         {
             //create the key under current user
             RegistryKey key = Registry.CurrentUser.CreateSubKey(SUB_KEY);
-            key.SetValue("ListSeparator", separator.ToString());
+            // A tab is the default, so it is stored as no value: Mono's registry file would keep
+            // a tab as an empty string, which ReadListSeparator cannot read.
+            if (separator == '\t')
+                key.DeleteValue("ListSeparator", false);
+            else
+                key.SetValue("ListSeparator", separator.ToString());
             key.Close(); //close it
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -6,6 +7,7 @@ using System.Windows.Forms;
 using DeviceLib;
 using SpectraPen;
 using SpectraPen.Form;
+using SpectraPen.Unit.DataV2;
 using Xunit;
 
 namespace Tests
@@ -43,7 +45,8 @@ namespace Tests
                     {
                         ui.Answer = (f, text) => Press(f, "No to all") ?? DialogResult.No;
                         Ui.Pump(() => Field<MenuStrip>("MainMenu").Enabled);
-                        form.Close();
+                        if (!form.IsDisposed)
+                            form.Close();
                     }
                 }
             });
@@ -51,8 +54,46 @@ namespace Tests
 
         private T Field<T>(string name) => (T)typeof(MainForm).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
 
+        /// <summary>
+        /// Runs a method of the main window, such as a gated menu handler behind its licence check.
+        /// </summary>
         private void Call(string method, params object[] args) =>
-            typeof(MainForm).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args.Length == 0 ? new object[] { form, EventArgs.Empty } : args);
+            typeof(MainForm).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, args);
+
+        /// <summary>
+        /// Answers every file dialog with this file, and other dialogs by the given answer.
+        /// </summary>
+        private void AnswerFile(string file, Func<System.Windows.Forms.Form, string, DialogResult> other = null)
+        {
+            ui.Answer = (f, text) =>
+            {
+                if (typeof(CommonDialog).IsAssignableFrom(f.GetType().DeclaringType))
+                {
+                    Ui.All(f).OfType<ComboBox>().First(c => c.DropDownStyle != ComboBoxStyle.DropDownList).Text = file;
+                    return Press(f, "Open") ?? Press(f, "Save") ?? DialogResult.OK;
+                }
+                return other?.Invoke(f, text) ?? DialogResult.OK;
+            };
+        }
+
+        private TabPage Load(string file)
+        {
+            int tabs = Tabs.TabPages.Count;
+            AnswerFile(file);
+            Field<ToolStripMenuItem>("loadToolStripMenuItem").PerformClick();
+            Ui.Pump(() => !Field<BackgroundWorker>("backgroundWorkerLoad").IsBusy);
+            Ui.Pump(() => Tabs.TabPages.Count > tabs, 500);
+            return Tabs.TabPages.Count > tabs ? Tabs.TabPages[Tabs.TabPages.Count - 1] : null;
+        }
+
+        private void Save(TabPage page, string file)
+        {
+            Tabs.SelectedTab = page;
+            AnswerFile(file);
+            Call("SaveActualPage");
+        }
+
+        private static string TempFile(string extension) => Path.Combine(Path.GetTempPath(), Guid.NewGuid() + extension);
 
         private string Status(string label) => Field<ToolStripStatusLabel>(label).Text;
 
@@ -61,14 +102,15 @@ namespace Tests
         private Device Device => Device.Get(null);
 
         /// <summary>
-        /// Clicks the button of a dialog that has this text; null when there is none.
+        /// Clicks the button of a dialog that has this text, once the answering timer has
+        /// returned (the click may open a dialog of its own); null when there is none.
         /// </summary>
         private static DialogResult? Press(System.Windows.Forms.Form dialog, string text)
         {
             var button = Ui.All(dialog).OfType<Button>().FirstOrDefault(b => b.Text == text);
             if (button == null)
                 return null;
-            button.PerformClick();
+            dialog.BeginInvoke((MethodInvoker)button.PerformClick);
             return DialogResult.None;
         }
 
@@ -203,6 +245,239 @@ namespace Tests
                 Field<ToolStripMenuItem>("updateFirmwareMenu").PerformClick();
                 Assert.True(Ui.Pump(() => Idle() && Status("StripDevice") == "Device: SpectraPen" && !Device.BootMode && Device.MemorySize == 65536));
                 Assert.Equal("1.4.0.0", Status("StripVersion"));
+            });
+        }
+    
+        [Fact]
+        public void SavedDownloadOpensInATabTitledWithItsPath()
+        {
+            WithForm(() =>
+            {
+                var page = Download();
+                var file = TempFile(".spec");
+                Save(page, file);
+                Assert.Equal(file, page.Text);
+                var loaded = Load(file);
+                Assert.Equal(file, loaded.Text);
+                var data = ((SpectrumView)loaded.Tag).Data;
+                Assert.Equal(((SpectrumView)page.Tag).Data.SpecList.Select(s => s.ToArray()), data.SpecList.Select(s => s.ToArray()));
+                Assert.Equal(2, Tabs.TabPages.Count);
+            });
+        }
+
+        [Fact]
+        public void FileWithoutSpectraIsRefused()
+        {
+            WithForm(() =>
+            {
+                var file = TempFile(".spec");
+                File.WriteAllText(file, "no spectra here");
+                Assert.Null(Load(file));
+                Assert.Contains(ui.Dialogs, d => d.Contains("is not a file with data for SpectraPen"));
+            });
+        }
+
+        [Fact]
+        public void CloseAsksOnlyForUnsavedData()
+        {
+            WithForm(() =>
+            {
+                var page = Download();
+                ui.Answer = (f, text) => DialogResult.Cancel;
+                Field<ToolStripMenuItem>("menuClose").PerformClick();
+                Assert.Equal(new[] { "Select device", "Do you want to save downloaded data?" }, ui.Dialogs);
+                Assert.Single(Tabs.TabPages);
+
+                var file = TempFile(".spec");
+                Save(page, file);
+                var loaded = Load(file);
+                ui.Dialogs.Clear();
+                Field<ToolStripMenuItem>("menuClose").PerformClick();
+                Assert.Empty(ui.Dialogs);
+                Assert.Single(Tabs.TabPages);
+
+                Field<Button>("buttonDownload").PerformClick();
+                Assert.True(Ui.Pump(() => Tabs.TabPages.Count == 2 && Idle()));
+                ui.Answer = (f, text) => Press(f, "No to all") ?? DialogResult.OK;
+                Field<ToolStripMenuItem>("menuCloseAll").PerformClick();
+                Assert.Empty(Tabs.TabPages);
+                Assert.False(Field<ToolStripMenuItem>("menuClose").Enabled);
+            });
+        }
+
+        [Fact]
+        public void ExitSavesUnsavedDataWhenAsked()
+        {
+            WithForm(() =>
+            {
+                Download();
+                var file = TempFile(".spec");
+                AnswerFile(file, (f, text) => Press(f, "Yes") ?? DialogResult.OK);
+                Field<ToolStripMenuItem>("exitToolStripMenuItem").PerformClick();
+                Assert.True(form.IsDisposed || !form.Visible);
+                Assert.Equal(8, RawDataV2.Load(file).SpecList.Count);
+            });
+        }
+
+        [Fact]
+        public void ExportWritesCsvAndExcel()
+        {
+            WithForm(() =>
+            {
+                Download();
+                string[] offered = null;
+                var file = TempFile(".csv");
+                Func<bool, bool, string, Func<System.Windows.Forms.Form, string, DialogResult>> export = (excel, multi, path) => (f, text) =>
+                {
+                    if (f is ExportForm)
+                        offered = Ui.All(f).OfType<CheckBox>().Where(c => c.Tag != null).Select(c => c.Text).ToArray();
+                    if (f is ExportFileSettingsForm)
+                    {
+                        Ui.All(f).OfType<RadioButton>().First(r => r.Text == (excel ? "Excel" : "CSV")).Checked = true;
+                        Ui.All(f).OfType<CheckBox>().First().Checked = multi;
+                        Ui.Find<TextBox>(f).Text = path;
+                    }
+                    return DialogResult.OK;
+                };
+                ui.Answer = export(false, false, file);
+                Call("toolStripMenuItem6_Click", form, EventArgs.Empty);
+                Assert.True(Ui.Pump(() => File.Exists(file) && new FileInfo(file).Length > 0 && File.ReadAllText(file).Contains("End of Absorbance")));
+                Assert.Equal(new[] { "RawData", "Scope", "ScopeComputed", "Transmittance", "TransmittanceComputed", "Absorbance", "AbsorbanceComputed" }, offered);
+                var csv = File.ReadAllText(file);
+                Assert.Contains("End of Scope", csv);
+                Assert.Contains("S550", csv);
+
+                var folder = Directory.CreateDirectory(TempFile("")).FullName;
+                ui.Answer = export(false, true, folder);
+                Call("toolStripMenuItem6_Click", form, EventArgs.Empty);
+                Assert.True(Ui.Pump(() => Directory.GetFiles(folder).Length == 7));
+                Assert.True(File.Exists(Path.Combine(folder, "ComputedTransmittance.CSV")));
+
+                var workbook = TempFile(".xlsx");
+                ui.Answer = export(true, false, workbook);
+                Call("toolStripMenuItem6_Click", form, EventArgs.Empty);
+                Assert.True(Ui.Pump(() => File.Exists(workbook) && new FileInfo(workbook).Length > 0));
+                Ui.Pump(() => false, 500);
+                using (var excel = new OfficeOpenXml.ExcelPackage(new FileInfo(workbook)))
+                    Assert.Equal(7, excel.Workbook.Worksheets.Count);
+            });
+        }
+
+        [Fact]
+        public void ExportJsonWritesTheSelectedData()
+        {
+            WithForm(() =>
+            {
+                Download();
+                var file = TempFile(".json");
+                AnswerFile(file);
+                Call("MenuItemExportJSON_Click", form, EventArgs.Empty);
+                var json = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file));
+                Assert.Equal(6, json["spectrum"].Count());
+            });
+        }
+
+        [Fact]
+        public void GpsLogAtTheDriveRootIsAttached()
+        {
+            WithForm(() =>
+            {
+                Field<ToolStripMenuItem>("attachGPSmenu").Enabled = true;
+                Call("attachGPSFileToolStripMenuItem_Click", form, EventArgs.Empty);
+                Assert.Equal(new[] { "Gps file not found" }, ui.Dialogs);
+
+                var page = Download();
+                var log = "/spectrapen-test.evr";
+                try
+                {
+                    File.WriteAllBytes(log, EverMoreLog(DateTime.UtcNow));
+                    ui.Dialogs.Clear();
+                    Field<ToolStripMenuItem>("attachGPSmenu").PerformClick();
+                    Assert.Equal(new[] { "Attached 8 from 8 records" }, ui.Dialogs);
+                }
+                finally
+                {
+                    File.Delete(log);
+                }
+                var view = (SpectrumView)page.Tag;
+                Assert.Equal("48° 9.0000' N  17° 6.5000' E", view.Data.SpecList[0].GetGPS().ToString());
+                Assert.True(view.Data.Modified);
+                var grid = Ui.All(view).OfType<DataGridView>().First();
+                Assert.Equal("48° 9.0000' N  17° 6.5000' E", grid.Rows[0].Cells["Gps"].Value);
+            });
+        }
+
+        /// <summary>
+        /// An EverMore V1.01 log with one fix at the given UTC time.
+        /// </summary>
+        private static byte[] EverMoreLog(DateTime utc)
+        {
+            var log = new MemoryStream();
+            var writer = new BinaryWriter(log);
+            writer.Write(System.Text.Encoding.ASCII.GetBytes("EverMoreV1.01\0\0\0"));
+            writer.Write((uint)((utc.Year - 2000) << 26 | utc.Month << 22 | utc.Day << 17 | utc.Hour << 12 | utc.Minute << 6 | utc.Second));
+            writer.Write(new byte[] { 17, 6, 50, 0 }); // 17° 6.5000' E, big-endian
+            writer.Write(new byte[] { 48, 9, 0, 0 });  // 48° 9.0000' N
+            writer.Write(0);
+            writer.Write(0xFFFFFFFF);
+            return log.ToArray();
+        }
+
+        [Fact]
+        public void SettingsAreStoredAndUsedByTheNextExport()
+        {
+            WithForm(() =>
+            {
+                var separator = Setting.ReadListSeparator();
+                try
+                {
+                    ui.Answer = (f, text) =>
+                    {
+                        if (!(f is SettingsFrom))
+                            return DialogResult.OK;
+                        Ui.All(f).OfType<CheckBox>().First(c => c.Text.StartsWith("Erase")).Checked = true;
+                        Ui.Find<TextBox>(f, "separator").Text = ";";
+                        return Press(f, "OK") ?? DialogResult.None;
+                    };
+                    Field<ToolStripMenuItem>("settingsToolStripMenuItem").PerformClick();
+                    Assert.True(Setting.ReadAutoErase());
+                    Assert.Equal(';', Setting.ReadListSeparator());
+                    Assert.Equal(';', form.ListSeparator);
+                }
+                finally
+                {
+                    Setting.WriteListSeparator(separator);
+                    Setting.WriteAutoErase(false);
+                }
+            });
+        }
+
+        [Fact]
+        public void WrongRegistrationKeyIsRefused()
+        {
+            WithForm(() =>
+            {
+                bool tried = false;
+                ui.Answer = (f, text) =>
+                {
+                    if (!(f is RegistrationForm))
+                        return DialogResult.OK;
+                    if (tried)
+                        return DialogResult.Cancel;
+                    tried = true;
+                    Ui.Find<TextBox>(f).Text = "AAAA-BBBB-CCCC";
+                    return Press(f, "OK") ?? DialogResult.None;
+                };
+                Field<ToolStripMenuItem>("registrationToolStripMenuItem").PerformClick();
+                Assert.Contains("The registration key is not valid.", ui.Dialogs);
+                Assert.Equal("No registred.", Registration.getCode());
+                Assert.Equal("SpectraPen (Not registered)", form.Text);
+                Assert.False(Field<ToolStripMenuItem>("menuSave").Enabled);
+                Assert.False(Field<ToolStripMenuItem>("menuExport").Enabled);
+
+                ui.Dialogs.Clear();
+                Field<ToolStripMenuItem>("aboutToolStripMenuItem").PerformClick();
+                Assert.Equal(new[] { "About SpectraPen" }, ui.Dialogs);
             });
         }
     }

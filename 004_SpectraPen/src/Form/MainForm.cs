@@ -485,6 +485,9 @@ namespace SpectraPen.Form
                 }
 
 
+                // The focus leaves first: Mono re-enters the tab control with a stale index when
+                // the focused control goes with its page.
+                TabView.Focus();
                 TabView.TabPages.Remove(page);
                 UpdateControls();
             }
@@ -569,6 +572,7 @@ namespace SpectraPen.Form
         {
             if (CheckAndSaveAllData() == CustomDialogResult.Cancel)
                 return;
+            TabView.Focus();
             TabView.TabPages.Clear();
             UpdateControls();
         }

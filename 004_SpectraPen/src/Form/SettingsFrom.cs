@@ -13,7 +13,7 @@ namespace SpectraPen.Form
         private readonly CheckBox autoErase = new CheckBox { Text = "Erase memory after download", Top = 10, Left = 10, Width = 250 };
         private readonly CheckBox repeat = new CheckBox { Text = "Repeat memory read every [s]", Top = 40, Left = 10, Width = 200 };
         private readonly NumericUpDown interval = new NumericUpDown { Top = 40, Left = 215, Width = 60, Minimum = 1, Maximum = 3600 };
-        private readonly TextBox separator = new TextBox { Top = 70, Left = 130, Width = 30, MaxLength = 1 };
+        private readonly TextBox separator = new TextBox { Name = "separator", Top = 70, Left = 130, Width = 30 };
 
         public SettingsFrom(MainForm owner)
         {
@@ -31,7 +31,6 @@ namespace SpectraPen.Form
             repeat.Checked = Setting.ReadAutoRepeate();
             interval.Value = Math.Max(interval.Minimum, Math.Min(interval.Maximum, Setting.ReadAutoRepeateValue()));
             separator.Text = Setting.ReadListSeparator() == '\t' ? "\\t" : Setting.ReadListSeparator().ToString();
-            separator.MaxLength = 2;
         }
 
         private void Save(object sender, EventArgs e)

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Windows.Forms.DataVisualization.Charting;
 using DeviceLib;
+using DeviceLib.Unit.GPS;
 using SpectraPen.CustomControls;
 using SpectraPen.Data;
 using SpectraPen.Data.ExportClasses;
@@ -57,6 +58,9 @@ namespace SpectraPen.Form
         public void SetData(RawDataV2 data)
         {
             Data = data;
+            // The focus leaves the pages first: Mono re-enters the tab control with a stale index
+            // when the focused control goes with its page.
+            tabs.Focus();
             tabs.TabPages.Clear();
             kinds.Clear();
             computed = new ComputedData();
@@ -180,20 +184,21 @@ namespace SpectraPen.Form
             if (fixes == null)
                 return 0;
 
-            var attached = new HashSet<Measurement>();
-            var measurements = Data.MeasureData.OrderBy(m => m.Time).ToList();
-            foreach (var fix in fixes)
+            var log = new GpsList();
+            fixes.ForEach(fix => log.Add(new GpsItem(fix.Time, fix.Longitude, fix.Latitude)));
+            int attached = 0;
+            foreach (var measurement in Data.MeasureData)
             {
-                var measurement = fix.FindNearest(fix.Time, measurements);
-                if (measurement == null)
+                var fix = log.FindNearest(measurement.Time);
+                if (fix == null)
                     continue;
                 measurement.Measurements.RemoveAll(i => i is GpsData);
                 measurement.Measurements.Add(new GpsData(fix.Latitude, fix.Longitude, Data));
-                attached.Add(measurement);
+                attached++;
             }
-            if (attached.Count > 0)
+            if (attached > 0)
                 SetData(Data);
-            return attached.Count;
+            return attached;
         }
 
         /// <summary>

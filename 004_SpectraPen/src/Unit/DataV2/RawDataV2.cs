@@ -19,7 +19,7 @@ namespace SpectraPen.Unit.DataV2
 
         private readonly MeasureIndexer measureIndexer = new MeasureIndexer();
         private double[] sconst;
-        private int savedItems;
+        private HashSet<MeasurementItem> savedItems = new HashSet<MeasurementItem>();
 
         public string DeviceInfo { get; private set; }
         public List<SpectrumData> SpecList { get; } = new List<SpectrumData>();
@@ -30,7 +30,7 @@ namespace SpectraPen.Unit.DataV2
         /// True once an item changed or items were added (an attached GPS fix) since the data was
         /// read or saved.
         /// </summary>
-        public bool Modified => MeasureData.Sum(m => m.Measurements.Count) != savedItems
+        public bool Modified => !savedItems.SetEquals(MeasureData.SelectMany(m => m.Measurements))
             || MeasureData.Any(m => m.Measurements.Any(i => i.Modified));
 
         /// <summary>
@@ -283,7 +283,7 @@ namespace SpectraPen.Unit.DataV2
         {
             foreach (var measurement in MeasureData)
                 measurement.Measurements.ForEach(i => i.ResetModified());
-            savedItems = MeasureData.Sum(m => m.Measurements.Count);
+            savedItems = new HashSet<MeasurementItem>(MeasureData.SelectMany(m => m.Measurements));
         }
 
         public string ToJSON() => JsonWriter.ToJSON(this);
