@@ -480,5 +480,70 @@ namespace Tests
                 Assert.Equal(new[] { "About SpectraPen" }, ui.Dialogs);
             });
         }
+
+        /// <summary>
+        /// Builds the online control tab as the checked menu item does, from this XML (the device
+        /// stand-in reads online.xml beside the running program, which here is the test host).
+        /// </summary>
+        private TabPage OpenOnlineControl(string xml)
+        {
+            typeof(MainForm).GetField("onlineViewXml", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, xml);
+            var item = Field<ToolStripMenuItem>("onlineControlToolStripMenuItem");
+            item.Checked = true;
+            Call("onlineControlToolStripMenuItem_Click", item, EventArgs.Empty);
+            Assert.True(Ui.Pump(() => Tabs.TabPages.ContainsKey("Online Control")), "no online control tab");
+            return Tabs.TabPages["Online Control"];
+        }
+
+        [Fact]
+        public void OnlineControlTabTalksToTheDevice()
+        {
+            WithForm(() =>
+            {
+                Connect("COM1");
+                var page = OpenOnlineControl(File.ReadAllText("online.xml").Replace("<command>RC2</command></control>\n    <graf x=\"130\" y=\"1\" width=\"760\" height=\"420\"><page caption=\"Photon", "<command>XX</command></control>\n    <graf x=\"130\" y=\"1\" width=\"760\" height=\"420\"><page caption=\"Photon"));
+                Assert.Equal(new System.Drawing.Size(1030, 610), form.Size);
+
+                ui.Dialogs.Clear();
+                Ui.Click(Ui.All(page).OfType<Button>().First(b => b.Name == "Photon flux density"));
+                Assert.True(Ui.Pump(() => ui.Dialogs.Count > 0));
+                Assert.Contains("Command XX: no reply", ui.Dialogs[0]);
+
+                Ui.Click(Ui.All(page).OfType<Button>().First(b => b.Name == "Irradiance"));
+                var chart = Ui.Find<OnlineControl.Controls.UserControls.MeasureUC>(page, "Irradiance");
+                Assert.True(Ui.Pump(() => chart.Chart.Series.Count == 1), "no scope after the failed read");
+
+                form.ListSeparator = ';';
+                form.InvokeListSeparator();
+                var file = TempFile(".csv");
+                AnswerFile(file);
+                Ui.Click(Ui.All(chart).OfType<Button>().First(b => b.Text == "Export"));
+                Assert.StartsWith("Irradiance;", File.ReadAllText(file));
+
+                var item = Field<ToolStripMenuItem>("onlineControlToolStripMenuItem");
+                item.Checked = false;
+                Call("onlineControlToolStripMenuItem_Click", item, EventArgs.Empty);
+                Assert.False(Tabs.TabPages.ContainsKey("Online Control"));
+            });
+        }
+
+        [Fact]
+        public void OnlineCommandsListsTheCommandsOfTheDevice()
+        {
+            WithForm(() =>
+            {
+                typeof(MainForm).GetField("onlineViewXml", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, File.ReadAllText("online.xml"));
+                string[] commands = null;
+                ui.Answer = (f, text) =>
+                {
+                    commands = Ui.Find<DataGridView>(f).Rows.Cast<DataGridViewRow>().Select(r => (string)r.Cells[1].Value).ToArray();
+                    return DialogResult.OK;
+                };
+                Call("onlineCommandsToolStripMenuItem_Click", form, EventArgs.Empty);
+                Assert.Equal(new[] { "Command Description" }, ui.Dialogs);
+                Assert.Contains("RC1", commands);
+                Assert.Contains("RITS", commands);
+            });
+        }
     }
 }

@@ -68,18 +68,18 @@ namespace SpectraPen.Form
             var spectra = data.SpecList.Where(s => s.TypeID != TypeID.Dark && s.TypeID != TypeID.Reference).ToList();
             var calibration = Calibration(data);
 
-            AddKind(SpectrumName.Scope, TypeID.Scope, spectra, s => s.ToArray(TypeID.Scope), evaluator,
+            AddKind(SpectrumName.Scope, TypeID.Scope, spectra, s => s.ToArray(TypeID.Scope), evaluator, true,
                 (f, c) => new ScopeTable(data, f, c));
             AddKind(SpectrumName.Transmittance, TypeID.Transmittance, spectra.Where(s => s.TypeID == TypeID.Transmittance || s.Reference >= 0),
-                s => s.ToArray(TypeID.Transmittance), evaluator, (f, c) => new TransmittanceTable(data, f, c));
+                s => s.ToArray(TypeID.Transmittance), evaluator, true, (f, c) => new TransmittanceTable(data, f, c));
             AddKind(SpectrumName.Absorbance, TypeID.Absorbance, spectra.Where(s => s.TypeID == TypeID.Absorbance || s.Reference >= 0),
-                s => s.ToArray(TypeID.Absorbance), evaluator, (f, c) => new AbsorbanceTable(data, f, c));
+                s => s.ToArray(TypeID.Absorbance), evaluator, true, (f, c) => new AbsorbanceTable(data, f, c));
             var scopeTime = spectra.Where(s => s.TypeID == TypeID.ScopeTime).ToList();
             Func<SpectrumData, double[]> irradiance = s => s.ToArray(TypeID.ScopeTime).Select((v, i) => v * calibration(i)).ToArray();
-            AddKind(SpectrumName.Irradiance, TypeID.ScopeTime, scopeTime, irradiance, evaluator,
+            AddKind(SpectrumName.Irradiance, TypeID.ScopeTime, scopeTime, irradiance, evaluator, true,
                 (f, c) => new IrradianceTable(data, f, c));
             AddKind(SpectrumHeaders.PhotonFluxDensity, TypeID.ScopeTime, scopeTime,
-                s => irradiance(s).Select((v, i) => v * s.WaveToArray()[i] * PhotonFluxFactor).ToArray(), null,
+                s => irradiance(s).Select((v, i) => v * s.WaveToArray()[i] * PhotonFluxFactor).ToArray(), evaluator, false,
                 (f, c) => new IrradianceTable(data, f, c));
         }
 
@@ -100,7 +100,7 @@ namespace SpectraPen.Form
         }
 
         private void AddKind(string name, TypeID formulaType, IEnumerable<SpectrumData> spectra, Func<SpectrumData, double[]> values,
-            EvaluatorNumerix evaluator, Func<IEnumerable<SpectrumFormula>, ComputedData, SpectrumDataTable> table)
+            EvaluatorNumerix evaluator, bool compute, Func<IEnumerable<SpectrumFormula>, ComputedData, SpectrumDataTable> table)
         {
             var list = spectra.ToList();
             if (list.Count == 0)
@@ -114,7 +114,7 @@ namespace SpectraPen.Form
                 Grid = new SpectrumDataGridView { Dock = DockStyle.Bottom, Height = 160, AllowUserToAddRows = false },
             };
             kind.Chart.ChartAreas.Add(new ChartArea { Name = "ChartArea1" });
-            var formulas = evaluator?.Formulas.Where(f => f.SpectrumType == formulaType).ToList() ?? new List<SpectrumFormula>();
+            var formulas = evaluator.Formulas.Where(f => f.SpectrumType == formulaType).ToList();
             foreach (var spectrum in list)
             {
                 double[] y = values(spectrum);
@@ -125,7 +125,7 @@ namespace SpectraPen.Form
                 int index = kind.Chart.Series.Count;
                 kind.Chart.AddSeries(series, index);
                 kind.Legend.CreateItem(series.Color, spectrum.Name, spectrum, spectrum.MeasureIndex);
-                if (evaluator != null)
+                if (compute)
                     computed.Add(spectrum, evaluator.Eval(formulaType, new VectorValues(x, y), name));
             }
             kind.Grid.DataSource = table(formulas, computed);
