@@ -545,5 +545,104 @@ namespace Tests
                 Assert.Contains("RITS", commands);
             });
         }
+
+        /// <summary>
+        /// Starts the upload stand-in at the address of the tests' App.config, with one account
+        /// (acme, john, secret) and a storage folder of its own.
+        /// </summary>
+        private static System.Diagnostics.Process UploadServer(out string store)
+        {
+            var folder = Directory.CreateDirectory(TempFile("")).FullName;
+            store = Directory.CreateDirectory(Path.Combine(folder, "store")).FullName;
+            var accounts = Path.Combine(folder, "accounts.json");
+            File.WriteAllText(accounts, "[{\"company\": \"acme\", \"user\": \"john\", \"password\": \"secret\"}]");
+            var root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "SpectraPen.sln")))
+                root = Path.GetDirectoryName(root.TrimEnd('/'));
+            var server = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("python3",
+                $"\"{Path.Combine(root, "stubs", "upload", "upload_server.py")}\" 18765 \"{accounts}\" \"{store}\"") { UseShellExecute = false });
+            Assert.True(Ui.Pump(() =>
+            {
+                try { using (new System.Net.Sockets.TcpClient("127.0.0.1", 18765)) return true; }
+                catch (System.Net.Sockets.SocketException) { return false; }
+            }, 10000), "no upload server");
+            return server;
+        }
+
+        private void AnswerLogin(string password, DialogResult onError)
+        {
+            ui.Answer = (f, text) =>
+            {
+                if (f is Authentication)
+                {
+                    Ui.Find<TextBox>(f, "user").Text = "john";
+                    Ui.Find<TextBox>(f, "company").Text = "acme";
+                    Ui.Find<TextBox>(f, "password").Text = password;
+                }
+                return text.Contains("incorrect") ? onError : DialogResult.OK;
+            };
+        }
+
+        [Fact]
+        public void UploadIsStoredAndAWrongPasswordRefused()
+        {
+            WithForm(() =>
+            {
+                var server = UploadServer(out string store);
+                try
+                {
+                    string json = DataTests.Download().ToJSON();
+                    AnswerLogin("secret", DialogResult.Cancel);
+                    form.ServerSendJSON(json, new BackgroundWorker(), new DoWorkEventArgs(null));
+                    Assert.Equal(new[] { "Authentication", "Data was succesfuly send" }, ui.Dialogs);
+                    Assert.Equal(6, Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Directory.GetFiles(store).Single()))["spectrum"].Count());
+
+                    ui.Dialogs.Clear();
+                    AnswerLogin("guess", DialogResult.Cancel);
+                    form.ServerSendJSON(json, new BackgroundWorker(), new DoWorkEventArgs(null));
+                    Assert.Equal(new[] { "Authentication", "Username or password incorrect" }, ui.Dialogs);
+                    Assert.Single(Directory.GetFiles(store));
+                }
+                finally
+                {
+                    server.Kill();
+                }
+            });
+        }
+
+        [Fact]
+        public void SendThisAndOpenAndSendUpload()
+        {
+            WithForm(() =>
+            {
+                var server = UploadServer(out string store);
+                try
+                {
+                    Download();
+                    AnswerLogin("secret", DialogResult.Cancel);
+                    Call("MenuItemSendThisJSON_Click", form, EventArgs.Empty);
+                    Assert.True(Ui.Pump(() => Directory.GetFiles(store).Length == 1 && !Field<BackgroundWorker>("backgroundWorkerSend").IsBusy), "not sent: " + string.Join(" | ", ui.Dialogs));
+
+                    var file = TempFile(".TXT");
+                    File.WriteAllText(file, DataTests.Download().ToJSON());
+                    AnswerFile(file, (f, text) =>
+                    {
+                        if (f is Authentication)
+                        {
+                            Ui.Find<TextBox>(f, "user").Text = "john";
+                            Ui.Find<TextBox>(f, "company").Text = "acme";
+                            Ui.Find<TextBox>(f, "password").Text = "secret";
+                        }
+                        return DialogResult.OK;
+                    });
+                    Call("MenuItemOpenJSON_Click", form, EventArgs.Empty);
+                    Assert.True(Ui.Pump(() => Directory.GetFiles(store).Length == 2 && !Field<BackgroundWorker>("backgroundWorkerSend").IsBusy), "not sent: " + string.Join(" | ", ui.Dialogs));
+                }
+                finally
+                {
+                    server.Kill();
+                }
+            });
+        }
     }
 }

@@ -7,9 +7,9 @@ namespace SpectraPen.Form
     /// </summary>
     public class Authentication : System.Windows.Forms.Form
     {
-        private readonly TextBox user = new TextBox { Top = 10, Left = 100, Width = 180 };
-        private readonly TextBox company = new TextBox { Top = 40, Left = 100, Width = 180 };
-        private readonly TextBox password = new TextBox { Top = 70, Left = 100, Width = 180, UseSystemPasswordChar = true };
+        private readonly TextBox user = new TextBox { Name = "user", Top = 10, Left = 100, Width = 180 };
+        private readonly TextBox company = new TextBox { Name = "company", Top = 40, Left = 100, Width = 180 };
+        private readonly TextBox password = new TextBox { Name = "password", Top = 70, Left = 100, Width = 180, UseSystemPasswordChar = true };
 
         public Authentication()
         {

@@ -909,7 +909,7 @@ namespace SpectraPen.Form
                 try
                 {
                     //Web request
-                    HttpWebRequest request = (HttpWebRequest)WebRequest.Create("https://203.0.113.10:8443/upload/uploadJSONData.html");
+                    HttpWebRequest request = (HttpWebRequest)WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["UploadAddress"]);
                     ServicePointManager.ServerCertificateValidationCallback += new RemoteCertificateValidationCallback(AcceptAllCertifications);
                     string jasonContent = "{\"userName\":" + enter.UserName + ",\"password\":" + enter.Password + ",\"companyName\":" + enter.Company + ",\"jsonData\":" + json + "}";
                     string jsonRequest = "jsonQuery=";
