@@ -330,7 +330,10 @@ namespace Tests
                 Func<bool, bool, string, Func<System.Windows.Forms.Form, string, DialogResult>> export = (excel, multi, path) => (f, text) =>
                 {
                     if (f is ExportForm)
+                    {
                         offered = Ui.All(f).OfType<CheckBox>().Where(c => c.Tag != null).Select(c => c.Text).ToArray();
+                        Ui.All(f).OfType<CheckBox>().First(c => c.Tag == null).Checked = multi;
+                    }
                     if (f is ExportFileSettingsForm)
                     {
                         Ui.All(f).OfType<RadioButton>().First(r => r.Text == (excel ? "Excel" : "CSV")).Checked = true;
@@ -352,6 +355,9 @@ namespace Tests
                 Call("toolStripMenuItem6_Click", form, EventArgs.Empty);
                 Assert.True(Ui.Pump(() => Directory.GetFiles(folder).Length == 7));
                 Assert.True(File.Exists(Path.Combine(folder, "ComputedTransmittance.CSV")));
+                var interpolated = File.ReadAllLines(Path.Combine(folder, "Scope.CSV"));
+                Assert.Contains(interpolated, l => l.StartsWith("325\t"));
+                Assert.Contains(csv.Split('\n'), l => l.StartsWith("324.1\t"));
 
                 var workbook = TempFile(".xlsx");
                 ui.Answer = export(true, false, workbook);
