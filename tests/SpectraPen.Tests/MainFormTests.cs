@@ -526,6 +526,7 @@ namespace Tests
                 Ui.Click(Ui.All(chart).OfType<Button>().First(b => b.Text == "Export"));
                 Assert.StartsWith("Irradiance;", File.ReadAllText(file));
 
+                Ui.All(page).OfType<Button>().First(b => b.Name == "Irradiance").Focus();
                 var item = Field<ToolStripMenuItem>("onlineControlToolStripMenuItem");
                 item.Checked = false;
                 Call("onlineControlToolStripMenuItem_Click", item, EventArgs.Empty);

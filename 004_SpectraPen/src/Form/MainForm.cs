@@ -1215,6 +1215,7 @@ namespace SpectraPen.Form
             {
                 if (CheckOC())
                 {
+                    TabView.Focus();
                     foreach (TabPage p in TabView.TabPages)
                     {
                         if (p.Name == ONLINE_CONTROL_TEXT) TabView.TabPages.Remove(p);
