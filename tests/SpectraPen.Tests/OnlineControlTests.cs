@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Windows.Forms.DataVisualization.Charting;
 using DeviceLib;
@@ -81,6 +82,15 @@ namespace Tests
                     var chart = Ui.Find<MeasureUC>(form, "Irradiance").Chart;
                     Assert.True(Ui.Pump(() => chart.Series.Count == 1), "no scope series");
                     Assert.Equal(256, chart.Series[0].Points.Count);
+
+                    // A click in the middle of the chart shows the values there.
+                    typeof(Control).GetMethod("OnMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Invoke(chart, new object[] { new MouseEventArgs(MouseButtons.Left, 1, chart.Width / 2, chart.Height / 2, 0) });
+                    var shown = Ui.Find<Label>(form, "lblPoint").Text.Split('\n').Select(line => double.Parse(line.Trim().Substring(2))).ToArray();
+                    var x = chart.Series[0].Points.Select(p => p.XValue).ToList();
+                    var y = chart.Series[0].Points.Select(p => p.YValues[0]).ToList();
+                    Assert.Equal((x.Min() + x.Max()) / 2, shown[0], (x.Max() - x.Min()) / 100);
+                    Assert.Equal((y.Min() + y.Max()) / 2, shown[1], (y.Max() - y.Min()) / 100);
                     Assert.Empty(ui.Dialogs);
                 }
             });
