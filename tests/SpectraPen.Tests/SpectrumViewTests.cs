@@ -27,10 +27,12 @@ namespace Tests
                     var legend = Kind<SpectrumListView>(view, "Scope");
                     var chart = Kind<SpectrumChart>(view, "Scope");
                     var grid = Kind<SpectrumDataGridView>(view, "Scope");
-                    legend.Items[1].Checked = false;
-                    Assert.False(chart.Series[1].Enabled);
-                    Assert.False(grid.Rows[1].Visible);
-                    Assert.True(chart.Series[0].Enabled);
+                    // Row 0 is the grid's current row.
+                    Assert.Equal(0, grid.CurrentCell.RowIndex);
+                    legend.Items[0].Checked = false;
+                    Assert.False(chart.Series[0].Enabled);
+                    Assert.False(grid.Rows[0].Visible);
+                    Assert.True(chart.Series[1].Enabled);
 
                     var transmittance = view.Data.SpecList[4];
                     int row = grid.Rows.Cast<DataGridViewRow>().First(r => r.Cells["Index"].Value.ToString() == "4").Index;

@@ -29,12 +29,16 @@ namespace SpectraPen.CustomControls
         {
             CurrencyManager currencyManager = (CurrencyManager)this.BindingContext[DataSource];
             // Binding is suspended so that hiding a row does not fail when it is the current row.
+            // Mono refuses that row even then, so the position moves to another row first; the
+            // only row of a grid can't be hidden there and stays.
             currencyManager.SuspendBinding();
             SpectrumDataTable dataSource = (SpectrumDataTable)DataSource;
             DataRow row1 = dataSource.GetRowBySpectrum(spec);
             int rowIndex = this.GetRowIndex(row1);
-            if (rowIndex != -1)
+            if (rowIndex != -1 && (visible || this.Rows.Count > 1))
             {
+                if (!visible && currencyManager.Position == rowIndex)
+                    currencyManager.Position = rowIndex == 0 ? 1 : 0;
                 this.Rows[rowIndex].Visible = visible;
                 this.cacheVisibility[row1] = visible;
             }
