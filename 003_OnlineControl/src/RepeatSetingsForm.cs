@@ -58,16 +58,17 @@ namespace OnlineControl
 		private void buttonOK_Click(object sender, EventArgs e)
 		{
 			// The group box is enabled only while the box is checked, so Seconds is taken only
-			// then. Hiding is raised after the form hides in either case.
+			// then. Setting DialogResult ends ShowDialog and enables the owner again, which Hide
+			// does not do on Mono. Hiding is raised in either case.
 			if (groupBoxSettings.Enabled)
 			{
 				Seconds = (float)numUpDownTime.Value;
-				this.Hide();
+				this.DialogResult = DialogResult.OK;
 			}
 			else
 			{
 				Use = false;
-				this.Hide();
+				this.DialogResult = DialogResult.OK;
 			}
 
 			WhenHide();

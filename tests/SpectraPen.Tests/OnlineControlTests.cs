@@ -97,6 +97,37 @@ namespace Tests
         }
 
         [Fact]
+        public void RepeatSettingsOKRepeatsUntilStop()
+        {
+            WithUi(ui =>
+            {
+                using (var form = Ui.Show(Build()))
+                {
+                    ui.Answer = (dialog, text) =>
+                    {
+                        ((RepeatSetingsForm)dialog).checkBoxSettings.Checked = true;
+                        Ui.Find<NumericUpDown>(dialog).Value = 100;
+                        Ui.Click(Ui.Find<Button>(dialog, "buttonOK"));
+                        return DialogResult.None;
+                    };
+                    Ui.Click(Ui.Find<Button>(form, "IrradianceSet"));
+                    var count = Ui.Find<Label>(Ui.Find<MeasureUC>(form, "Irradiance"), "lblCount");
+                    Assert.True(Ui.Pump(() => count.Text == "Number of series: 2"), "no repeat");
+                    Assert.True(form.Enabled);
+
+                    var stop = Ui.Find<Button>(form, "stopbtn");
+                    Ui.Click(stop);
+                    Ui.Pump(() => false, 500);
+                    string stopped = count.Text;
+                    Ui.Pump(() => false, 500);
+                    Assert.Equal(stopped, count.Text);
+                    Assert.False(stop.Visible);
+                    Assert.Equal(new[] { "Repeat settings" }, ui.Dialogs);
+                }
+            });
+        }
+
+        [Fact]
         public void CalibrationGetThenSetWritesTheConstants()
         {
             WithUi(ui =>
