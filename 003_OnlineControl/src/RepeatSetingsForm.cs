@@ -63,13 +63,12 @@ namespace OnlineControl
 			if (groupBoxSettings.Enabled)
 			{
 				Seconds = (float)numUpDownTime.Value;
-				this.DialogResult = DialogResult.OK;
 			}
 			else
 			{
 				Use = false;
-				this.DialogResult = DialogResult.OK;
 			}
+			this.DialogResult = DialogResult.OK;
 
 			WhenHide();
 		}
