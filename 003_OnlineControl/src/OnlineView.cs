@@ -294,10 +294,11 @@ namespace OnlineControl
 			string value;
 			try
 			{
-				// CreateSubKey also creates the key when it is missing. A missing or non-string
-				// Admin value, or any registry error, gives false; only the string "1" counts.
-				Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\SOLRENEX\\SpectraPen");
-				value = (string)regKey.GetValue("Admin");
+				// The flag is read from the machine hive, which an ordinary user can't write. A missing
+				// key or non-string Admin value, or any registry error, gives false; only the string
+				// "1" counts.
+				Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\SOLRENEX\\SpectraPen");
+				value = regKey.GetValue("Admin") as string;
 				regKey.Close();
 			}
 			catch (Exception)

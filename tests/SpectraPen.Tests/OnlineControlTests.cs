@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -10,6 +12,7 @@ using OnlineControl;
 using OnlineControl.Controls;
 using OnlineControl.Controls.UserControls;
 using OnlineControl.XmlParsing;
+using Microsoft.Win32;
 using Xunit;
 
 namespace Tests
@@ -17,7 +20,24 @@ namespace Tests
     public class OnlineControlTests
     {
         private static readonly string Xml = File.ReadAllText("online.xml");
-        private readonly FakeIO io = new FakeIO();
+        private readonly DeviceIO io = new DeviceIO();
+
+        /// <summary>
+        /// The emulated device, which keeps the commands sent to it and can be made not to answer.
+        /// </summary>
+        private class DeviceIO : FakeIO
+        {
+            public bool Silent;
+            public readonly List<byte[]> Sent = new List<byte[]>();
+
+            public override int Read(int len, byte[] data) => Silent ? 0 : base.Read(len, data);
+
+            public override int Write(int len, byte[] data)
+            {
+                Sent.Add(data);
+                return base.Write(len, data);
+            }
+        }
 
         private static void WithUi(Action<Ui> test)
         {
@@ -49,6 +69,9 @@ namespace Tests
                 Assert.Single(Ui.All(view).OfType<CheckBoxUC>());
                 Assert.Equal(4, Ui.All(view).OfType<TrackBar>().Count());
                 Assert.True(Ui.Find<CheckBox>(view, "led").Checked);
+                // A later resize builds no second set of boxes.
+                Ui.Find<CheckBoxUC>(view).Width += 50;
+                Assert.Single(Ui.All(view).OfType<CheckBox>(), c => c.Name == "led");
                 Assert.Empty(ui.Dialogs);
             });
         }
@@ -65,8 +88,15 @@ namespace Tests
                     Assert.True(Ui.Pump(() => label.Text != ""), "no PAR value");
                     float value = float.Parse(label.Text);
                     Assert.InRange(value, 10000, 50000);
-                    Assert.Single(Ui.Find<MeasureUC>(form, "PAR").Chart.Series[0].Points);
+                    var measure = Ui.Find<MeasureUC>(form, "PAR");
+                    Assert.Single(measure.Chart.Series[0].Points);
                     Assert.Empty(ui.Dialogs);
+
+                    // A new series limit leaves the single-value chart and its store apart.
+                    Ui.Find<NumericUpDown>(measure).Value = 3;
+                    ((OnlineView)form.Controls[0]).InvokeValues(null, null, "PAR", new object[] { 100u, 20000f });
+                    Assert.Equal(2, measure.Chart.Series[0].Points.Count);
+                    Assert.Equal("Number of values: 2", Ui.Find<Label>(measure, "lblCount").Text);
                 }
             });
         }
@@ -128,6 +158,54 @@ namespace Tests
         }
 
         [Fact]
+        public void FailedReadsEndTheRepeatAfterThreeAndTheButtonReadsAgain()
+        {
+            WithUi(ui =>
+            {
+                using (var form = Ui.Show(Build()))
+                {
+                    ui.Answer = (dialog, text) =>
+                    {
+                        if (!(dialog is RepeatSetingsForm))
+                            return DialogResult.OK;
+                        ((RepeatSetingsForm)dialog).checkBoxSettings.Checked = true;
+                        Ui.Find<NumericUpDown>(dialog).Value = 100;
+                        Ui.Click(Ui.Find<Button>(dialog, "buttonOK"));
+                        return DialogResult.None;
+                    };
+                    io.Silent = true;
+                    Ui.Click(Ui.Find<Button>(form, "IrradianceSet"));
+                    var stop = Ui.Find<Button>(form, "stopbtn");
+                    Assert.True(Ui.Pump(() => !stop.Visible, 5000), "the repeat went on");
+                    Assert.Equal(3, ui.Dialogs.Count(d => d.StartsWith("Can't read value")));
+                    io.Silent = false;
+                }
+
+                // Without a repeat, a read after three failures is tried again.
+                using (var form = Ui.Show(new OnlineView(io).Build(new XmlExtension(Xml.Replace(" timer=\"\"", "")), ';')))
+                {
+                    ui.Dialogs.Clear();
+                    io.Silent = true;
+                    var button = Ui.All(form).OfType<Button>().First(b => b.Name == "Irradiance");
+                    for (int i = 1; i <= 3; i++)
+                    {
+                        Ui.Click(button);
+                        Assert.True(Ui.Pump(() => ui.Dialogs.Count == i, 5000));
+                    }
+                    io.Silent = false;
+                    var chart = Ui.Find<MeasureUC>(form, "Irradiance").Chart;
+                    for (int i = 0; i < 2 && chart.Series.Count == 0; i++)
+                    {
+                        Ui.Click(button);
+                        Ui.Pump(() => chart.Series.Count == 1, 2000);
+                    }
+                    Assert.Single(chart.Series);
+                    Assert.Equal(3, ui.Dialogs.Count);
+                }
+            });
+        }
+
+        [Fact]
         public void CalibrationGetThenSetWritesTheConstants()
         {
             WithUi(ui =>
@@ -143,6 +221,20 @@ namespace Tests
                     Ui.Click(Ui.Find<Button>(calibration, "Setbtn"));
                     Assert.Equal(new[] { "Constants set" }, ui.Dialogs);
                     Assert.Equal(2.5, io.SPC("RC5")[1]);
+
+                    // An Admin value that a user sets for himself grants no rights.
+                    using (var key = Registry.CurrentUser.CreateSubKey(@"Software\SOLRENEX\SpectraPen"))
+                    {
+                        key.SetValue("Admin", "1");
+                        try
+                        {
+                            Assert.False(OnlineView.isAdmin());
+                        }
+                        finally
+                        {
+                            key.DeleteValue("Admin");
+                        }
+                    }
                 }
             });
         }
@@ -158,6 +250,8 @@ namespace Tests
                 Ui.Find<TextBox>(slider.Parent).Text = "250";
                 Assert.Equal(250, slider.Value);
                 Assert.Equal(250u, io.SPC("RITG")[0]);
+                Ui.Find<TextBox>(slider.Parent).Text = "99999999999";
+                Assert.Equal(250, slider.Value);
                 Assert.Empty(ui.Dialogs);
             });
         }
@@ -169,8 +263,13 @@ namespace Tests
             {
                 using (var form = Ui.Show(Build()))
                 {
+                    System.Threading.Thread.Sleep(2000);
                     Ui.Click(Ui.Find<Button>(form, "Time synchronization"));
                     Assert.Equal(new[] { "Time set" }, ui.Dialogs);
+                    // The device gets the PC's clock as it is at the click.
+                    byte[] set = io.Sent.Last(d => d[0] == 'R' && d[1] == 'C' && d[2] == '4');
+                    var t = Enumerable.Range(0, 6).Select(i => (int)BitConverter.ToUInt16(set, 8 + 2 * i)).ToArray();
+                    Assert.InRange((DateTime.Now - new DateTime(t[0], t[1], t[2], t[3], t[4], t[5])).TotalSeconds, 0, 1.5);
                     Assert.Contains(Ui.All(form).OfType<Label>(), l => l.Name == "Time synchronizationDevice");
                 }
             });
@@ -183,6 +282,27 @@ namespace Tests
             var commands = Ui.Find<DataGridView>(list).Rows.Cast<DataGridViewRow>().Select(r => r.Cells[1].Value as string).ToList();
             foreach (var command in new[] { "RC1", "RC2", "RC3", "RC4", "RC5", "RC6", "RC8234", "RITS" })
                 Assert.Contains(command, commands);
+
+            // Each page lists only its own child pages.
+            var nested = new OnlineXml("<online width='1' height='1'><tabpage caption='A'><tabpage caption='B'><tabpage caption='C'/></tabpage></tabpage></online>");
+            Assert.Equal("B", nested.TabPages.Single().TabPages.Single().Caption);
+            Assert.Equal("C", nested.TabPages[0].TabPages[0].TabPages.Single().Caption);
+
+            // A single command is the get command.
+            var slider = new TrackBarXml("<trackBarParam name='a' caption='a' min='0' max='9' dataType='3'><command>RITG</command></trackBarParam>");
+            Assert.Equal(new[] { "RITG", "" }, new[] { slider.GetCommand, slider.SetCommand });
+
+            // The constants are read with a dot in a culture that writes a comma.
+            var culture = CultureInfo.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(324.57, new OnlineXml(Xml).TabPages[0].Graphs[0].Pages[0].AxisX.Constants[0], 6);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

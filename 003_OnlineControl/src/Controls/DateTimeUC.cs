@@ -157,7 +157,8 @@ namespace OnlineControl.Controls
         }
         private void ButtonCommandClick(object sender, EventArgs e)
         {
-            // PCTime is always set by the constructor's PC label, so Value is present here.
+            // The PC clock is read now, so the device gets the actual PC time.
+            PCTime = DateTime.Now;
             var values = new ushort[6];
             values[0] =Convert.ToUInt16(PCTime.Value.Year);
             values[1] =Convert.ToUInt16(PCTime.Value.Month);
@@ -217,6 +218,10 @@ namespace OnlineControl.Controls
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                dateTimeTimer?.Dispose();
             }
             base.Dispose(disposing);
         }

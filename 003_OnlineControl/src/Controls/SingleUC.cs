@@ -232,7 +232,7 @@ namespace OnlineControl.Controls
             {
                 BtnTimerStop = false;
                 // The timer is stopped for the length of the read so a slow read never overlaps
-                // the next tick. The interval is counted from the end of each read.
+                // the next tick. The interval is counted from the end of each read, failed or not.
                 _valueTimer.Stop();
                 StartProgress();
 
@@ -255,13 +255,6 @@ namespace OnlineControl.Controls
                     _view.InvokeValues(this, null, Name, values);
                 }
 
-                // The Stop button may be pressed while the read is awaited. BtnTimerStop then
-                // keeps this tick from restarting the timer that the stop just halted.
-                if (!BtnTimerStop)
-                {
-                    _valueTimer.Start();
-                }
-
                 _numberOfException = 0;
             }
             catch (Exception exc)
@@ -273,6 +266,12 @@ namespace OnlineControl.Controls
             }
             finally
             {
+                // The Stop button may be pressed while the read is awaited. BtnTimerStop then
+                // keeps this tick from restarting the timer that the stop just halted.
+                if (!BtnTimerStop)
+                {
+                    _valueTimer.Start();
+                }
                 StopProgress();
             }
         }
@@ -323,6 +322,7 @@ namespace OnlineControl.Controls
             {
                 _valueTimer.Stop();
                 stopbtn.Visible = false;
+                Singlebtn.Enabled = true;
             }
         }
         private void stopbtn_Click(object sender, EventArgs e)
@@ -334,18 +334,22 @@ namespace OnlineControl.Controls
         }
         private void Stop()
         {
+            // Without a timer entry there is no repeat to stop.
+            if (_settingForm == null) { return; }
             _settingForm.checkBoxSettings.Checked = false;
             WhenSettingsFormHide();
         }
         /// <summary>
         /// The check fails once more than two failures have been counted (three or more). It stops
-        /// the repeat by unchecking the settings box and rerunning the hide logic.
+        /// the repeat by unchecking the settings box and rerunning the hide logic, and counts
+        /// afresh, so the next read is tried again.
         /// </summary>
         private bool CheckExceptions()
         {
             if (_numberOfException>2)
             {
                 Stop();
+                _numberOfException = 0;
                 return false;
             }
             return true;
@@ -414,7 +418,8 @@ namespace OnlineControl.Controls
         }
         private void StopProgress()
         {
-            Singlebtn.Enabled = true;
+            // A running repeat keeps the button disabled, as WhenSettingsFormHide set it.
+            Singlebtn.Enabled = _settingForm == null || !_settingForm.Use;
             try
             {
                 _view.SetEnabled(true);
@@ -438,6 +443,11 @@ namespace OnlineControl.Controls
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                _valueTimer?.Dispose();
+                _settingForm?.Dispose();
             }
             base.Dispose(disposing);
         }

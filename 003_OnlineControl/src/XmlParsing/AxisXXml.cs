@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 
 namespace OnlineControl.XmlParsing
@@ -23,11 +24,12 @@ namespace OnlineControl.XmlParsing
             // override before this class's constructor body.
             Constants = new List<double>();
             base.Parse(xml);
-            // Entries that fail to parse are dropped, so "1;x;;2.5" yields [1, 2.5]. A missing
-            // constants attribute throws NullReferenceException.
+            // Entries that fail to parse are dropped, so "1;x;;2.5" yields [1, 2.5]. The numbers
+            // are written with a dot, whatever the culture. A missing constants attribute throws
+            // NullReferenceException.
             foreach (var item in xml.Attribute("constants").Value.Split(';'))
             {
-                if (double.TryParse(item, out double output))
+                if (double.TryParse(item, NumberStyles.Float, CultureInfo.InvariantCulture, out double output))
                 {
                     Constants.Add(output);
                 }

@@ -28,9 +28,8 @@ namespace OnlineControl.XmlParsing
             Width = Convert.ToInt32(parsing.Attribute(Syntax.width).Value);
             Height = Convert.ToInt32(parsing.Attribute(Syntax.height).Value);
 
-            // Descendants also returns tab pages nested inside other tab pages. Those pages appear
-            // here and again in their parent's TabPages list.
-            foreach (var item in parsing.Descendants(Syntax.tabPage))
+            // Only top-level pages; pages nested inside them are listed in their parent's TabPages.
+            foreach (var item in parsing.Elements(Syntax.tabPage))
             {
                 var tabpage = new TabPageXml(item);
                 TabPages.Add(tabpage);

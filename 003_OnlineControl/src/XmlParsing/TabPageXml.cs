@@ -26,8 +26,8 @@ namespace OnlineControl.XmlParsing
         {
             Caption = xml.Attribute("caption").Value;
 
-            //tabpages
-            foreach (var item in xml.Descendants(Syntax.tabPage))
+            // Only direct child pages; each lists its own children in turn.
+            foreach (var item in xml.Elements(Syntax.tabPage))
             {
                 var page = new TabPageXml(item);
                 TabPages.Add(page);

@@ -37,10 +37,10 @@ namespace OnlineControl.XmlParsing
             Min = Convert.ToInt32(xml.Attribute("min").Value);
             Max = Convert.ToInt32(xml.Attribute("max").Value);
 
-            // A get command is read only when there are at least two command elements, while one
-            // command element is enough for a set command; with none, both stay empty.
-            GetCommand = xml.Elements("command").Count() > 1 ? xml.GetCommand(false) : string.Empty;
-            SetCommand = xml.Elements("command").Count() > 0 ? xml.GetCommand(true) : string.Empty;
+            // The first command element is the get command and the second the set command; with
+            // none, both stay empty.
+            GetCommand = xml.Elements("command").Count() > 0 ? xml.GetCommand(false) : string.Empty;
+            SetCommand = xml.Elements("command").Count() > 1 ? xml.GetCommand(true) : string.Empty;
 
             DataType = Convert.ToInt32(xml.Attribute("dataType").Value);
             // The control attribute is optional and becomes empty when absent.

@@ -20,8 +20,8 @@ namespace OnlineControl.Controls.FormControls {
     private void textBox_TextChanged(object sender, EventArgs e) {
       if (Regex.IsMatch(this.Text, "[^0-9]")) {
         MessageBox.Show("Only numbers");
-      } else if (!string.IsNullOrEmpty(this.Text) && Convert.ToInt32(this.Text) >= _bar.Minimum && Convert.ToInt32(this.Text) <= _bar.Maximum) {
-        _bar.SetValue(Convert.ToInt32(this.Text), this);
+      } else if (int.TryParse(this.Text, out int value) && value >= _bar.Minimum && value <= _bar.Maximum) {
+        _bar.SetValue(value, this);
       }
     }
 

@@ -328,6 +328,7 @@ namespace OnlineControl.Controls.UserControls
       if ((ValueID)Constview.CurrentCell.Tag == ValueID.Raw || (ValueID)Constview.CurrentCell.Tag == ValueID.Str)
         return;
 
+      Constview.KeyPress -= new KeyPressEventHandler(collumn_KeyPress);
       Constview.KeyPress += new KeyPressEventHandler(collumn_KeyPress);
 
       if (e.Control is TextBox)

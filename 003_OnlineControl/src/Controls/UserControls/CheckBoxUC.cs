@@ -160,6 +160,8 @@ namespace OnlineControl.Controls.UserControls
 
     private void CheckBoxUC_SizeChanged(object sender, EventArgs e)
     {
+      // The boxes are built once, at the first size; SetCheckBoxes sets the width itself.
+      SizeChanged -= CheckBoxUC_SizeChanged;
       SetCheckBoxes();
     }
 

@@ -782,9 +782,12 @@ namespace OnlineControl.Controls.UserControls
         private void NumUpDownSeriesNumber_ValueChanged(object sender, EventArgs e)
         {
             // Changing the limit rebuilds the display at once, showing more or fewer of the stored
-            // series.
+            // series. A single-value chart keeps its one series and its separate store.
             NumberOfSeries = (int)numUpDownSerCount.Value;
-            RefreshValues();
+            if (isVector)
+            {
+                RefreshValues();
+            }
 
         }
         /// <summary>
