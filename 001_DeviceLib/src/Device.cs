@@ -56,6 +56,8 @@ namespace DeviceLib
 
         public void Dispose()
         {
+            // The polling thread sends nothing once the device is no longer ready.
+            Ready = false;
             FDetector.OnMessage -= new MessageEvent(DoMessage);
             FIO.Dispose();
         }
@@ -99,6 +101,7 @@ namespace DeviceLib
                 } catch(Exception e)
                 {
                     log.Error(e);
+                    Invoke(new Message(MessageID.ERROR, e.Message));
                 }
                 Invoke(new Message(MessageID.End, "Upload Firmware .. Finish"));
             });
@@ -125,6 +128,7 @@ namespace DeviceLib
                 } catch(Exception e)
                 {
                     log.Error(e);
+                    Invoke(new Message(MessageID.ERROR, e.Message));
                 }
                 Invoke(new Message(MessageID.End, "Memory Read .. Finish"));
             });
@@ -148,6 +152,8 @@ namespace DeviceLib
                 } catch(Exception e)
                 {
                     log.Error(e);
+                    Invoke(new Message(MessageID.ERROR, e.Message));
+                    Invoke(new Message(MessageID.End, "Memory Erase .. Error"));
                 }
 
                 Busy = false;
@@ -168,7 +174,9 @@ namespace DeviceLib
                 Command.MR(FIO, list, 0, size, progress);
             } catch(Exception e)
             {
+                // A failed read is not handed on as data.
                 log.Error(e);
+                throw;
             }
             return list;
         }

@@ -79,8 +79,9 @@ namespace DeviceLib
                 }
                 Invoke(new Message(MessageID.End, ""));
                 // Cleared here so a later Run or Abort does not abort a thread that has already
-                // finished.
-                FindThread = null;
+                // finished, unless a later Run has already put a new search in its place.
+                if (FindThread == Thread.CurrentThread)
+                    FindThread = null;
             }
         }
 

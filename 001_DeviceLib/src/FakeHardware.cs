@@ -36,16 +36,20 @@ namespace DeviceLib
             get => FPort;
             // Opening a port named "COM3" makes WH report boot mode. Any other name turns boot
             // mode off.
-            set => BootMode = value == "COM3";
+            set
+            {
+                FPort = value;
+                BootMode = value == "COM3";
+            }
         }
 
         private string FPort = "COM1";
         private List<byte> Respond = new List<byte>();
         /// <summary>
-        /// Spectra are stored back to back from address 0 in this 0x8000-byte (32768) image. MR
-        /// reads its bytes from here.
+        /// Spectra are stored back to back from address 0 in this 0x10000-byte (65536) image, the
+        /// size that MS reports. MR reads its bytes from here.
         /// </summary>
-        private byte[] Memory = new byte[0x8000];
+        private byte[] Memory = new byte[0x10000];
         private List<byte> AwaitRespond = new List<byte>();
 
         /// <summary>
@@ -103,7 +107,7 @@ namespace DeviceLib
 
         public void memoryErase()
         {
-            Memory = null;
+            Array.Clear(Memory, 0, Memory.Length);
         }
 
         /// <summary>
@@ -266,7 +270,7 @@ namespace DeviceLib
         private void MemSize()
         {
             Clear();
-            // This is a fixed value and is not derived from the length of Memory.
+            // This is a fixed value, the length of Memory.
             var text = "65536";
             AddText(text);
         }
@@ -455,14 +459,15 @@ namespace DeviceLib
 
         /// <summary>
         /// RC1 works in two phases. The first call replies at once with type 0x07 and 5000. After
-        /// about 3 s, the PAR reply is parked in AwaitRespond. A later RC1, sent while Respond is
-        /// empty, delivers that parked reply and its end byte. Because the method is async void,
+        /// about 3 s, the PAR reply is parked in AwaitRespond. A later RC1 delivers that parked reply
+        /// and its end byte in place of any earlier reply. Because the method is async void,
         /// Write returns right after the first reply is queued.
         /// </summary>
         private async void WaitPAR()
         {
-            if (AwaitRespond.Count != 0 && Respond.Count == 0)
+            if (AwaitRespond.Count != 0)
             {
+                Clear();
                 Respond.AddRange(AwaitRespond.ToArray());
                 AwaitRespond.Clear();
                 return;
@@ -480,8 +485,6 @@ namespace DeviceLib
             AddEndByte();
         
             var Message = await WaitingAsync();
-            
-            Clear();
 
             AwaitRespond.AddRange(Message);
             AwaitRespond.Add(0x00);
@@ -508,13 +511,7 @@ namespace DeviceLib
                 var nrByte = BitConverter.GetBytes(version16);
                 var num = BitConverter.GetBytes(number);
 
-                // These AddByte calls also append to Respond. WaitPAR clears Respond after the
-                // await, so only the returned array is kept.
-                AddByte(ID);
-
-                for (var i = 0; i < nrByte.Length; ++i) AddByte(nrByte[i]);
-                for (var i = 0; i < num.Length; ++i) AddByte(num[i]);
-
+                // The reply is built apart from Respond, which the host may be reading meanwhile.
                 message.Add(ID);
                 message.AddRange(nrByte);
                 message.AddRange(num);
@@ -540,8 +537,8 @@ namespace DeviceLib
 
             var ID = (byte) 0x03; //int
             var version16 = (int) 0x01;
-            // The value is written as 8 bytes (a long) after a count of 1.
-            var number = (long) integrationTime;
+            // The value is written as 4 bytes, as an int record holds, after a count of 1.
+            var number = (uint) integrationTime;
             var nrByte = BitConverter.GetBytes(version16);
             var num = BitConverter.GetBytes(number);
 
@@ -661,11 +658,11 @@ namespace DeviceLib
         private void SetDoubleConst(byte[] data)
         {
             // Starts right after "RC6". At each 0x05 type byte, it skips that byte and the 4-byte
-            // count, then reads an 8-byte double. It stops after six values, so the records are
-            // expected back to back.
+            // count, then reads an 8-byte double; any other byte is skipped. It stops after six
+            // values or where no whole record is left, so fewer values set only the first ones.
             var offset = 3;
             var i = 0;
-            while (true)
+            while (offset + 13 <= data.Length)
             {
                 if (data[offset] == (int) ('\x0005'))
                 {
@@ -675,6 +672,7 @@ namespace DeviceLib
                     i++;
                     if (i == constants.Length) break;
                 }
+                else offset++;
             }
 
             AddEndByte();

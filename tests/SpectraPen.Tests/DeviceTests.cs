@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using DeviceLib;
 using DeviceLib.Unit;
@@ -19,13 +20,14 @@ namespace Tests
         /// </summary>
         private class Connected
         {
-            public readonly FakeIO IO = new FakeIO();
+            public readonly FakeIO IO;
             public readonly Device Device;
             public readonly BlockingCollection<DeviceLib.Message> Messages = new BlockingCollection<DeviceLib.Message>();
             public List<string> Names;
 
-            public Connected(string port)
+            public Connected(string port, FakeIO io = null)
             {
+                IO = io ?? new FakeIO();
                 Device = new Device(IO);
                 Device.OnMessage += msg =>
                 {
@@ -96,6 +98,15 @@ namespace Tests
             c.WaitFor(MessageID.End);
             Assert.Equal(0, c.Device.MemoryLast);
             Assert.Equal(0, Command.ML(c.IO));
+
+            // Erased memory still reads, as zeros.
+            var hardware = new FakeHardware();
+            hardware.memoryErase();
+            var read = Encoding.ASCII.GetBytes("MR0,10\0");
+            hardware.Write(read.Length, read);
+            var block = new byte[11];
+            Assert.Equal(11, hardware.Read(11, block));
+            Assert.All(block, b => Assert.Equal(0, b));
         }
 
         [Fact]
@@ -112,6 +123,11 @@ namespace Tests
                 seen.Where(m => m.ID == MessageID.Progress).Select(m => m.ToText()));
             Assert.False(c.Device.BootMode);
             Assert.Throws<Exception>(() => c.Device.UploadFirmware(file + ".missing"));
+
+            // A device that stays out of boot mode ends the upload with an error.
+            var stuck = new Connected("COM1", new NoBootIO());
+            stuck.Device.UploadFirmware(file);
+            Assert.Contains(stuck.WaitFor(MessageID.End), m => m.ID == MessageID.ERROR && m.ToText() == "Device is not in boot mode");
         }
 
         [Fact]
@@ -123,6 +139,16 @@ namespace Tests
             Assert.Equal(100u, values[0]);
             Assert.IsType<float>(values[1]);
             Assert.Equal(100, progress.Last());
+
+            // Another command's reply, sent while the PAR reading is made, waits until it is read.
+            io.Write(4, Encoding.ASCII.GetBytes("RC1\0"));
+            Assert.Equal(6, io.Read(6, new byte[6]));
+            io.Write(5, Encoding.ASCII.GetBytes("RITG\0"));
+            Thread.Sleep(3500);
+            var reply = new byte[10];
+            Assert.Equal(10, io.Read(10, reply));
+            Assert.Equal(new byte[] { 3, 1, 0, 0, 0, 10, 0, 0, 0, 0 }, reply);
+            Assert.Equal(100u, io.SPC("RC1")[0]);
         }
 
         [Fact]
@@ -139,6 +165,13 @@ namespace Tests
             var constants = new object[] { 1.5, 2.0, 3.0, 4.0, 5.0, 6.5 };
             Assert.Empty(io.SPC("RC6", constants));
             Assert.Equal(constants, io.SPC("RC5"));
+            // Fewer constants set the first ones.
+            Assert.True(System.Threading.Tasks.Task.Run(() => io.SPC("RC6", new object[] { 7.0, 8.0 })).Wait(5000), "RC6 never answered");
+            Assert.Equal(new object[] { 7.0, 8.0, 3.0, 4.0, 5.0, 6.5 }, io.SPC("RC5"));
+
+            // The integration time is one int record, so the next reply is read whole.
+            Assert.Equal(10u, io.SPC("RITG")[0]);
+            Assert.Equal(8, io.SPC("RD1234").Length);
         }
 
         [Fact]
@@ -146,6 +179,13 @@ namespace Tests
         {
             var io = new CorruptIO();
             Assert.Throws<InvalidDataException>(() => Command.MR(io, new byte[300], 0, 300, null));
+
+            // A failed download hands on no data, but an error.
+            var c = new Connected("COM1", new CorruptIO());
+            c.Device.MemoryRead();
+            var seen = c.WaitFor(MessageID.End);
+            Assert.Empty(seen.OfType<MessageData>());
+            Assert.Contains(seen, m => m.ID == MessageID.ERROR);
         }
 
         [Fact]
@@ -192,20 +232,22 @@ namespace Tests
         /// <summary>
         /// Flips a bit in what the emulated device sends.
         /// </summary>
-        private class CorruptIO : IO
+        private class CorruptIO : FakeIO
         {
-            private readonly FakeIO io = new FakeIO();
             public override int Read(int len, byte[] data)
             {
-                int read = io.Read(len, data);
+                int read = base.Read(len, data);
                 data[0] ^= 1;
                 return read;
             }
-            public override int Write(int len, byte[] data) => io.Write(len, data);
-            public override string ReadString() => io.ReadString();
-            public override Detector GetDetector() => io.GetDetector();
-            public override void Reopen() { }
-            public override void Dispose() { }
+        }
+
+        /// <summary>
+        /// Ignores the command that switches the emulated device to boot mode.
+        /// </summary>
+        private class NoBootIO : FakeIO
+        {
+            public override int Write(int len, byte[] data) => data[0] == 'R' && data[1] == 'B' ? len : base.Write(len, data);
         }
     }
 }
