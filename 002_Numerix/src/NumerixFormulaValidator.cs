@@ -306,11 +306,12 @@ namespace Numerix
                         }
                         else // Adds brackets for multiplying process.
                         {
-                            // A plain bracket pair is swapped for '?' and '&' so the next pass
-                            // does not match it again. Without this the loop would keep finding
-                            // the same innermost ')' forever.
-                            subFormula = subFormula.Remove(openingBracket.Index - 1, 1).Insert(openingBracket.Index - 1, "?");
-                            subFormula = subFormula.Remove(charCounter - 1, 1).Insert(charCounter - 1, "&");
+                            // A plain bracket pair is swapped for the control characters \u0001 and
+                            // \u0002, which no typed formula holds, so the next pass does not match
+                            // it again. Without this the loop would keep finding the same innermost
+                            // ')' forever.
+                            subFormula = subFormula.Remove(openingBracket.Index - 1, 1).Insert(openingBracket.Index - 1, "\u0001");
+                            subFormula = subFormula.Remove(charCounter - 1, 1).Insert(charCounter - 1, "\u0002");
                         }
                        
                         // After any rewrite the indexes are stale, so the scan starts over from
@@ -327,8 +328,8 @@ namespace Numerix
 
             // The markers are turned back into brackets only after the loop, so that bracket and
             // multiplication checks see the real layout.
-            subFormula = subFormula.Replace('?', '('); // Replace brackets for multiplying process.
-            subFormula = subFormula.Replace('&', ')'); 
+            subFormula = subFormula.Replace('\u0001', '('); // Replace brackets for multiplying process.
+            subFormula = subFormula.Replace('\u0002', ')'); 
 
 
             formula = subFormula;
@@ -390,12 +391,12 @@ namespace Numerix
             ValidateResult result = new ValidateResult();
             result.Valid = true;
 
-            // Each filter is a lower-cased regex pattern. Every match is reported separately with
-            // its index.
+            // Each filter is a regex pattern matched ignoring case, as the formula is lower-cased.
+            // Every match is reported separately with its index.
             foreach (string filter in filters)
             {
 
-                Regex r = new Regex(filter.ToLower());
+                Regex r = new Regex(filter, RegexOptions.IgnoreCase);
 
                 if (r.IsMatch(formula))
                 {
@@ -470,12 +471,12 @@ namespace Numerix
             ValidateResult result = new ValidateResult();
             result.Valid = true;
 
-            foreach (char ch in alowedvars)
+            foreach (char ch in alowedvars.ToLower())
             {
 
                 // Reads a variable letter followed by digits, such as "r12", and range-checks the
-                // number after it; 12 is checked against min and max. Each character of alowedvars
-                // becomes part of the regex without escaping.
+                // number after it; 12 is checked against min and max. Each character of alowedvars,
+                // lower-cased as the formula is, becomes part of the regex without escaping.
                 Regex r = new Regex($"{ch}\\d+");
 
                 if (r.IsMatch(formula))
@@ -712,6 +713,10 @@ namespace Numerix
                             notFree = false;
                             result.Valid = false;
                             result.Messages.Add($"Operator: Missing operator before a bracket '{c}'");
+                        }
+                        else
+                        {
+                            notFree = false;
                         }
                     }
                     else

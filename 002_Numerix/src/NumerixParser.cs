@@ -60,6 +60,9 @@ namespace Numerix
                     return new TNodeNum(Convert.ToDouble(formula, CultureInfo.InvariantCulture));
                 if (CheckVarNode(formula))
                     return new TNodeVar(formula);
+                // A leading minus is a subtraction from 0, so "-x" gives 0-x.
+                if (formula[0] == '-')
+                    formula = "0" + formula;
 
                 currentfunction = FindFunction(formula, out operatorIndex);
 
@@ -128,42 +131,34 @@ namespace Numerix
                 else
                 {
                     formula = function.GetParameter(formula);
-                    // Default split on every comma; this is only right when neither argument holds
-                    // a nested comma.
-                    formulas = formula.Split(',');
-                    if (formula.Contains(','))
-                    {
-                        // If the first argument starts with a known function name, the split is
-                        // made after its last "),", so "max(a,b),c" gives "max(a,b)" and "c".
-                        string prefixFunctionName = GetPrefixFunctionName(formula, '(');
-                        if (_teacher.ContainsBaseName(prefixFunctionName))
-                        {
-                            string firstFormula = formula.Remove(formula.LastIndexOf("),") + 1);
-                            string secondFormula = formula.Remove(0, firstFormula.Length + 1);
-                            formulas = new string[2];
-                            formulas[0] = firstFormula;
-                            formulas[1] = secondFormula;
-                        }
-                        else
-                        {
-                            // Otherwise the split is made at the first comma, but it is only kept
-                            // when the second argument starts with a known function; in other
-                            // cases the plain comma split stays.
-                            string firstFormula = formula.Remove(formula.IndexOf(","));
-                            string secondFormula = formula.Remove(0, firstFormula.Length + 1);
-                            string prefixFucntionName = GetPrefixFunctionName(secondFormula, '(');
-                            if (_teacher.ContainsBaseName(prefixFucntionName))
-                            {
-                                formulas = new string[2];
-                                formulas[0] = firstFormula;
-                                formulas[1] = secondFormula;
-                            }
-                        }
-                    }
+                    formulas = SplitArguments(formula);
                 }
             }
 
             return formulas;
+        }
+        /// <summary>
+        /// Splits the arguments at each comma outside any bracket, so nested calls and operators
+        /// stay whole: "max(a,b)*2,min(c,d)" gives "max(a,b)*2" and "min(c,d)".
+        /// </summary>
+        internal static string[] SplitArguments(string formula)
+        {
+            var arguments = new List<string>();
+            int level = 0, start = 0;
+            for (int i = 0; i < formula.Length; i++)
+            {
+                if ("([{".IndexOf(formula[i]) >= 0)
+                    level++;
+                else if (")]}".IndexOf(formula[i]) >= 0)
+                    level--;
+                else if (formula[i] == ',' && level == 0)
+                {
+                    arguments.Add(formula.Substring(start, i - start));
+                    start = i + 1;
+                }
+            }
+            arguments.Add(formula.Substring(start));
+            return arguments.ToArray();
         }
         #endregion
 
@@ -301,8 +296,8 @@ namespace Numerix
         }
 
         /// <summary>
-        /// Scans only at bracket depth 0, so operators inside parentheses are skipped; square and
-        /// curly brackets do not change the depth.
+        /// Scans only at bracket depth 0, so operators inside round, square and curly brackets are
+        /// skipped.
         /// </summary>
         private AFunction FindInfixFunction(string formula, out int operatorIndex)
         {
@@ -321,9 +316,9 @@ namespace Numerix
                         foundFunction.Add(i, _teacher.GetFunctionFromBase(formula[i].ToString()));
                 }
 
-                if (formula[i] == '(')
+                if (formula[i] == '(' || formula[i] == '[' || formula[i] == '{')
                     level++;
-                else if (formula[i] == ')')
+                else if (formula[i] == ')' || formula[i] == ']' || formula[i] == '}')
                     level--;
             }
 

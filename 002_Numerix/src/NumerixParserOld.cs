@@ -44,6 +44,9 @@ namespace Numerix
                     return new TNodeVar(formula);
                 else
                 {
+                    // A leading minus is a subtraction from 0, so "-x" gives 0-x.
+                    if (formula[0] == '-')
+                        formula = "0" + formula;
                     function = FindFunction(formula, out operatorIndex);
                     if (function != null)
                         break;
@@ -94,9 +97,8 @@ namespace Numerix
             else
             {
                 formula = function.GetParameter(formula);
-                // Splitting on every comma is correct only while the arguments hold no nested
-                // commas.
-                subExpression = formula.Split(',');
+                // Split at each comma outside any bracket, so nested calls stay whole.
+                subExpression = NumerixParser.SplitArguments(formula);
             }
             return subExpression;
         }
@@ -212,16 +214,16 @@ namespace Numerix
             int cntOpen = 0;
             for (int i = 0; i < formula.Length; i++)
             {
-                // Only operators outside brackets are counted. Of those, the one with the highest
-                // Priority becomes the root, and Aggregate keeps the earlier index when priorities
-                // are equal.
+                // Only operators outside round, square and curly brackets are counted. Of those, the
+                // one with the highest Priority becomes the root, and Aggregate keeps the earlier
+                // index when priorities are equal.
                 if (cntOpen == 0)
                     if (_teacher.ContainsBaseName(formula[i].ToString()))
                         priorFunc.Add(i, _teacher.GetFunctionFromBase(formula[i].ToString()));
 
-                if (formula[i] == '(')
+                if (formula[i] == '(' || formula[i] == '[' || formula[i] == '{')
                     cntOpen++;
-                else if (formula[i] == ')')
+                else if (formula[i] == ')' || formula[i] == ']' || formula[i] == '}')
                     cntOpen--;
             }
 

@@ -60,12 +60,15 @@ namespace Numerix.TreeStructure
                 varValues = ctx.GetVar(realVar).ToString();
             else
                 return false;
+            var seen = new HashSet<string> { var.ToLower() };
             while (true)
             {
                 // Follows a name chain, so a = "b" and b = "c+1" resolves realVar to "b" and
-                // varValues to "c+1". A cycle of names never ends.
+                // varValues to "c+1". A cycle of names is an error.
                 if (!ctx.VarExist(varValues))
                     break;
+                if (!seen.Add(varValues.ToLower()))
+                    throw new VariableException("Variables name each other in a cycle: " + var);
 
                 realVar = varValues;
                 varValues = ctx.GetVar(varValues).ToString();
