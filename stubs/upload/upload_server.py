@@ -1,9 +1,9 @@
 #!/usr/bin/env python3
 """Stand-in for the upload server that File > Send This / Open and Send post to.
 
-Listens on 127.0.0.1 at the given port and takes the form field jsonQuery as the program sends it:
-jsonQuery={"userName":NAME,"password":PASSWORD,"companyName":COMPANY,"jsonData":{...}}, with the
-name, password and company not quoted and nothing URL-encoded. It answers with a number:
+Listens on 127.0.0.1 at the given port and takes the URL-encoded form field jsonQuery as the
+program sends it: {"userName":NAME,"password":PASSWORD,"companyName":COMPANY,"jsonData":{...}}, with
+the name, password and company not quoted. It answers with a number:
 0 stored, -1 unknown company, -2 wrong user or password, -3 jsonData does not parse,
 -4 a time in jsonData does not parse, -5 the data could not be stored.
 
@@ -17,12 +17,13 @@ import json
 import os
 import re
 import sys
+import urllib.parse
 
-QUERY = re.compile(r'^jsonQuery=\{"userName":(.*?),"password":(.*?),"companyName":(.*?),"jsonData":(.*)\}\s*$', re.S)
+QUERY = re.compile(r'^\{"userName":(.*?),"password":(.*?),"companyName":(.*?),"jsonData":(.*)\}\s*$', re.S)
 
 
 def answer(body, accounts, store):
-    match = QUERY.match(body)
+    match = QUERY.match(urllib.parse.parse_qs(body).get("jsonQuery", [""])[0])
     if not match:
         return -3
     user, password, company, data = match.groups()

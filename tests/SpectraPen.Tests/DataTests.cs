@@ -100,6 +100,53 @@ namespace Tests
             Assert.Contains("not a file with data", Assert.ThrowsAny<Exception>(() => RawDataV2.Load(file)).Message);
             File.WriteAllText(file, "");
             Assert.ThrowsAny<Exception>(() => RawDataV2.Load(file));
+
+            // A version this program can't read is refused, not read as empty.
+            using (var writer = new BinaryWriter(File.Create(file)))
+                RawDataV2.WriteString(writer, "SpectrapenData3.0");
+            Assert.Contains("version 3", Assert.ThrowsAny<Exception>(() => new SpectraPen.Data.RawData(null).LoadFrom(file)).Message);
+        }
+
+        [Fact]
+        public void FlashReadingsLineUpAndAreValidJson()
+        {
+            // A reflectance whose reference equals its background divides by zero.
+            var data = Download();
+            typeof(RawDataV2).GetMethod("AddMeasurement", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(data, new object[] { DateTime.Now, new FlashData(FlashData.FlashType.Reflectance, 500, 600, 100, 100, 0, 50, data) });
+            Assert.Equal(JTokenType.Null, JObject.Parse(data.FlashList[0].ToJSON())["result"].Type);
+            var old = new SpectraPen.Data.FlashMeasure { Type = SpectraPen.Data.FlashMeasure.Typ.Reflectance, RefBackground = 100, Refrence = 100, Value = 50 };
+            Assert.Equal(JTokenType.Null, JObject.Parse(old.ToJSON())["result"].Type);
+
+            var text = new StringWriter();
+            new SpectraPen.Data.ExportClasses.ExportFlash(data, null, ';').Export(text, new SpectraPen.Unit.Data.ExportClasses.ExportSettings(
+                new SpectraPen.Unit.Data.ExportClasses.ExportItem[0], false, new SpectraPen.Unit.Data.ExportClasses.ExportFileSettings(
+                    SpectraPen.Unit.Data.ExportClasses.ExportFile.CSV, SpectraPen.Unit.Data.ExportClasses.ExportFileType.SingleFile)));
+            var lines = text.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+            int header = Array.FindIndex(lines, l => l.Contains("Light [nm]"));
+            Assert.Equal(Array.IndexOf(lines[header].Split(';'), "Light [nm]"), Array.IndexOf(lines[header + 1].Split(';'), "500"));
+        }
+
+        [Fact]
+        public void RemovedMeasurementTakesItsUnusedDarkAndRaw()
+        {
+            var dark = new Spectrum { ID = Spectrum.TypeID.DARK };
+            var raw = new Spectrum { ID = Spectrum.TypeID.RAW, DarkCurrent = 0 };
+            var measurement = new Spectrum { ID = Spectrum.TypeID.Transmittance, DarkCurrent = 0, Reference = 1 };
+            var data = new SpectraPen.Data.RawData(null)
+            {
+                MeasureData = new System.Collections.Generic.List<Spectrum> { dark, raw, measurement },
+                Description = new System.Collections.Generic.List<string> { null, null, null },
+                Index = new System.Collections.Generic.List<int?> { null, null, null },
+            };
+            new SpectraPen.Unit.RawDataGarbageCollector(data).RemoveSpectrum(measurement);
+            Assert.Empty(data.MeasureData);
+        }
+
+        [Fact]
+        public void DecimalPlacesAreCountedInExponentForm()
+        {
+            Assert.Equal(5, SpectraPen.Data.VectorValues.DecimalNumbers(0.00001));
         }
 
         [Fact]

@@ -208,6 +208,15 @@ namespace Tests
                 Download();
                 Assert.True(Ui.Pump(() => Device.MemoryLast == 0 && Idle() && Status("StripMemory") == "0 of 65536 bytes used"));
                 Assert.False(Field<Button>("buttonDownload").Enabled);
+
+                // Data that can't be read stays on the device.
+                var hardware = typeof(FakeIO).GetField("FHwd", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Field<IO>("FIO"));
+                hardware.GetType().GetField("ML", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(hardware, 100);
+                Assert.True(Ui.Pump(() => Field<Button>("buttonDownload").Enabled));
+                Field<Button>("buttonDownload").PerformClick();
+                Assert.True(Ui.Pump(() => ui.Dialogs.Count > 1 && Idle()), "no message");
+                Ui.Pump(() => false, 500);
+                Assert.Equal(100, Device.MemoryLast);
             });
         }
 
@@ -287,6 +296,10 @@ namespace Tests
                 Field<ToolStripMenuItem>("menuClose").PerformClick();
                 Assert.Equal(new[] { "Select device", "Do you want to save downloaded data?" }, ui.Dialogs);
                 Assert.Single(Tabs.TabPages);
+                // Yes, then no file chosen: the page stays.
+                ui.Answer = (f, text) => text.StartsWith("Do you want") ? DialogResult.Yes : DialogResult.Cancel;
+                Field<ToolStripMenuItem>("menuClose").PerformClick();
+                Assert.Single(Tabs.TabPages);
 
                 var file = TempFile(".spec");
                 Save(page, file);
@@ -344,7 +357,11 @@ namespace Tests
                 };
                 ui.Answer = export(false, false, file);
                 Call("toolStripMenuItem6_Click", form, EventArgs.Empty);
-                Assert.True(Ui.Pump(() => File.Exists(file) && new FileInfo(file).Length > 0 && File.ReadAllText(file).Contains("End of Absorbance")));
+                Assert.True(Ui.Pump(() =>
+                {
+                    try { return File.ReadAllText(file).Contains("End of Absorbance"); }
+                    catch (IOException) { return false; }
+                }));
                 Assert.Equal(new[] { "RawData", "Scope", "ScopeComputed", "Transmittance", "TransmittanceComputed", "Absorbance", "AbsorbanceComputed" }, offered);
                 var csv = File.ReadAllText(file);
                 Assert.Contains("End of Scope", csv);
@@ -410,6 +427,11 @@ namespace Tests
                 Assert.True(view.Data.Modified);
                 var grid = Ui.All(view).OfType<DataGridView>().First();
                 Assert.Equal("48° 9.0000' N  17° 6.5000' E", grid.Rows[0].Cells["Gps"].Value);
+
+                // Longitudes past 127° east, and western and southern values in degrees.
+                Assert.Equal("130° 6.5000' E", EverMore11.ToLongitude(0x82063200).ToString());
+                Assert.Equal("130° 6.5000' E", EverMore.ToLongitude(0x82063200).ToString());
+                Assert.Equal("-12° 30.0000' S  -47° 15.0000' W", new GpsData(-12.5, -47.25, view.Data).ToString());
             });
         }
 
@@ -562,7 +584,7 @@ namespace Tests
             var folder = Directory.CreateDirectory(TempFile("")).FullName;
             store = Directory.CreateDirectory(Path.Combine(folder, "store")).FullName;
             var accounts = Path.Combine(folder, "accounts.json");
-            File.WriteAllText(accounts, "[{\"company\": \"acme\", \"user\": \"john\", \"password\": \"secret\"}]");
+            File.WriteAllText(accounts, "[{\"company\": \"acme\", \"user\": \"john\", \"password\": \"secret\"}, {\"company\": \"acme\", \"user\": \"john\", \"password\": \"s&p+1\"}]");
             var root = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "SpectraPen.sln")))
                 root = Path.GetDirectoryName(root.TrimEnd('/'));
@@ -609,6 +631,12 @@ namespace Tests
                     form.ServerSendJSON(json, new BackgroundWorker(), new DoWorkEventArgs(null));
                     Assert.Equal(new[] { "Authentication", "Username or password incorrect" }, ui.Dialogs);
                     Assert.Single(Directory.GetFiles(store));
+
+                    // A password with & and + in it arrives whole.
+                    ui.Dialogs.Clear();
+                    AnswerLogin("s&p+1", DialogResult.Cancel);
+                    form.ServerSendJSON(json, new BackgroundWorker(), new DoWorkEventArgs(null));
+                    Assert.Equal(new[] { "Authentication", "Data was succesfuly send" }, ui.Dialogs);
                 }
                 finally
                 {
@@ -627,6 +655,14 @@ namespace Tests
                 {
                     Download();
                     AnswerLogin("secret", DialogResult.Cancel);
+                    // The send runs on a worker, but its dialogs belong to the window's thread.
+                    var answer = ui.Answer;
+                    bool otherThread = false;
+                    ui.Answer = (f, text) =>
+                    {
+                        otherThread |= f.InvokeRequired;
+                        return answer(f, text);
+                    };
                     Call("MenuItemSendThisJSON_Click", form, EventArgs.Empty);
                     Assert.True(Ui.Pump(() => Directory.GetFiles(store).Length == 1 && !Field<BackgroundWorker>("backgroundWorkerSend").IsBusy), "not sent: " + string.Join(" | ", ui.Dialogs));
 
@@ -642,6 +678,7 @@ namespace Tests
                         }
                         return DialogResult.OK;
                     });
+                    Assert.False(otherThread);
                     Call("MenuItemOpenJSON_Click", form, EventArgs.Empty);
                     Assert.True(Ui.Pump(() => Directory.GetFiles(store).Length == 2 && !Field<BackgroundWorker>("backgroundWorkerSend").IsBusy), "not sent: " + string.Join(" | ", ui.Dialogs));
                 }

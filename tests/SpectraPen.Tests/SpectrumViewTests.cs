@@ -43,6 +43,25 @@ namespace Tests
                     Assert.True(view.Data.Modified);
                     Assert.Equal("leaf", Kind<SpectrumListView>(view, "Absorbance").GetItem(transmittance).SubItems[2].Text);
                     Assert.Equal("leaf", ((System.Data.DataTable)Kind<SpectrumDataGridView>(view, "Transmittance").DataSource).Rows[0]["Name"]);
+
+                    // In a sorted grid the edited row names its own spectrum, and the hidden row
+                    // after it takes no cursor.
+                    legend.Items[0].Checked = true;
+                    grid.Sort(grid.Columns["Index"], System.ComponentModel.ListSortDirection.Descending);
+                    row = grid.Rows.Count - 2;
+                    Func<int, SpectraPen.Unit.DataV2.SpectrumData> spectrum = r =>
+                        view.Data.SpecList.First(s => s.MeasureIndex.ToString() == grid.Rows[r].Cells["Index"].Value.ToString());
+                    var edited = spectrum(row);
+                    legend.GetItem(spectrum(row + 1)).Checked = false;
+                    Assert.False(grid.Rows[row + 1].Visible);
+                    grid.Rows[row].Cells["Name"].Value = "stem";
+                    typeof(DataGridView).GetMethod("OnCellEndEdit", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Invoke(grid, new object[] { new DataGridViewCellEventArgs(grid.Columns["Name"].Index, row) });
+                    Assert.Equal("stem", edited.Name);
+
+                    // The reference spectrum has no row here, and removing it changes nothing.
+                    grid.RemoveRow(view.Data.SpecList[3]);
+                    Assert.Equal(7, grid.Rows.Count);
                 }
             });
         }
@@ -84,6 +103,10 @@ namespace Tests
                 var table = (System.Data.DataTable)Kind<SpectrumDataGridView>(view, "Irradiance").DataSource;
                 Assert.Equal("sun", table.Rows[0]["Name"]);
                 Assert.NotEqual("", table.Rows[0]["E400-700"].ToString());
+
+                // An integral named after the last closing bracket ends the formula's loading.
+                Assert.True(System.Threading.Tasks.Task.Run(() => new SpectraPen.Unit.Data.Numerix.SpectrumFormula("scope:X:x:1+integral",
+                    new Numerix.NumerixParser(new SpectraPen.Unit.Data.Numerix.SpecContext().Teacher))).Wait(5000), "the formula never loaded");
             });
         }
     }

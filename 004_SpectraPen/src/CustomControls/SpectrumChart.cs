@@ -86,30 +86,26 @@ namespace SpectraPen.CustomControls
         }
 
         /// <summary>
-        /// Async void, so callers cannot await it and exceptions raised after the await are not
-        /// returned to them.
+        /// Async void, so callers cannot await it.
         /// </summary>
         public async void RecalculateAxis()
         {
             double newSeriesMin = double.MaxValue;
             double newSeriesMax = double.MinValue;
-            // The min and max scan runs on a worker thread, and the chart is updated only after
-            // the await.
-            await Task.Factory.StartNew((Action)(() =>
+            // The min and max scan runs on the calling thread, the one that changes the series, so
+            // it never reads them half changed.
+            for (int index = 0; index < this.Series.Count; ++index)
             {
-                for (int index = 0; index < this.Series.Count; ++index)
+                if (this.Series[index].Enabled)
                 {
-                    if (this.Series[index].Enabled)
-                    {
-                        double minValue = this.GetMinValue(index);
-                        double maxValue = this.GetMaxValue(index);
-                        if (minValue < newSeriesMin)
-                            newSeriesMin = minValue;
-                        if (maxValue > newSeriesMax)
-                            newSeriesMax = maxValue;
-                    }
+                    double minValue = this.GetMinValue(index);
+                    double maxValue = this.GetMaxValue(index);
+                    if (minValue < newSeriesMin)
+                        newSeriesMin = minValue;
+                    if (maxValue > newSeriesMax)
+                        newSeriesMax = maxValue;
                 }
-            }));
+            }
             // With no enabled series the values stay at MaxValue and MinValue, and a repeat of
             // that state also returns here.
             if (this.lastSeriesMin == newSeriesMin && this.lastSeriesMax == newSeriesMax)

@@ -54,10 +54,12 @@ namespace SpectraPen.CustomControls
             SpectrumDataTable dataSource = (SpectrumDataTable)DataSource;
             DataRow row = dataSource.GetRowBySpectrum(spec);
             // The cache entry goes first so a removed row is not looked up again when binding
-            // completes.
-            this.cacheVisibility.Remove(row);
+            // completes. A spectrum without a row, such as a dark one, has nothing to remove.
             if (row != null)
+            {
+                this.cacheVisibility.Remove(row);
                 dataSource.Rows.Remove(row);
+            }
             currencyManager.ResumeBinding();
         }
 
@@ -92,14 +94,17 @@ namespace SpectraPen.CustomControls
             CurrencyManager currencyManager = (CurrencyManager)this.BindingContext[DataSource];
             currencyManager.SuspendBinding();
             SpectrumDataTable dataSource = (SpectrumDataTable)DataSource;
-            SpectrumData spectrumByRow = dataSource.GetSpectrumByRow(dataSource.Rows[e.RowIndex]);
+            // The grid row is looked up through its bound item, as a sorted grid orders its rows
+            // apart from the table.
+            DataRow dataRow = ((DataRowView)this.Rows[e.RowIndex].DataBoundItem).Row;
+            SpectrumData spectrumByRow = dataSource.GetSpectrumByRow(dataRow);
             // An empty cell gives DBNull, so the description falls back to the spectrum time.
-            string desc = dataSource.Rows[e.RowIndex][e.ColumnIndex].GetType() == typeof(DBNull) ? spectrumByRow.GetTime().ToString() : (string)dataSource.Rows[e.RowIndex][e.ColumnIndex];
+            string desc = dataRow[e.ColumnIndex].GetType() == typeof(DBNull) ? spectrumByRow.GetTime().ToString() : (string)dataRow[e.ColumnIndex];
             if (this.OnSpectrumDescriptionChanged != null)
                 this.OnSpectrumDescriptionChanged(spectrumByRow, desc);
             // After an edit the cursor moves down one row in the same column, unless it is already
-            // on the last row.
-            if (e.RowIndex + 1 < Rows.Count)
+            // on the last row or the next row is hidden.
+            if (e.RowIndex + 1 < Rows.Count && Rows[e.RowIndex + 1].Visible)
                 this.CurrentCell = this.Rows[e.RowIndex + 1].Cells[e.ColumnIndex];
             currencyManager.ResumeBinding();
         }

@@ -89,7 +89,8 @@ namespace SpectraPen.Data
             outJson +=                  "\"light\":" + Light.ToString() + ",";
             outJson +=                  "\"emmission\":" + Emission.ToString() + ",";
             outJson +=                  "\"gps\":\"" + ((Gps == null) ? "\"," : Gps + "\",");
-            outJson +=                  "\"result\":" + Result;
+            // A result that is no finite number, as a division by zero gives, is written as null.
+            outJson +=                  "\"result\":" + (double.TryParse(Result, NumberStyles.Float, CultureInfo.InvariantCulture, out double result) && !double.IsNaN(result) && !double.IsInfinity(result) ? Result : "null");
             outJson +=               "}";
 
             return outJson;

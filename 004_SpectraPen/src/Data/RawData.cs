@@ -356,6 +356,9 @@ namespace SpectraPen.Data
                 
                 if (version == SpectraPenDataVersion.Version2)
                     LoadFromVer20(reader);
+
+                if (version == SpectraPenDataVersion.Version3)
+                    throw new Exception(string.Format("This {0} is a version 3 file, which this program can't read", file));
                 
             }
         }

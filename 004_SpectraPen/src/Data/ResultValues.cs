@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace SpectraPen.Data
 {
@@ -27,22 +28,22 @@ namespace SpectraPen.Data
 
         public ResultValues(double[] result, int[] decimals, string[] abbrevation, string nameOfSpectrum)
         {
-            // The arrays are copied, but Tags starts empty and stays shorter than the other lists
-            // until tags are added.
+            // The arrays are copied, and each result gets an empty tag, as Add gives one.
             this.Values = new List<double>(result);
             this.Decimals = new List<int>(decimals);
             this.AbbreviationOfFormula = new List<string>(abbrevation);
             this.NameOfSpectrum = nameOfSpectrum;
-            this.Tags = new List<string>();
+            this.Tags = new List<string>(Enumerable.Repeat(string.Empty, this.Values.Count));
         }
 
         public ResultValues(List<double> result, List<int> decimals, List<string> abbrevation, string nameOfSpectrum)
         {
             // The caller's lists are kept, not copied, so later changes on either side are shared.
+            // Each result gets an empty tag, as Add gives one.
             this.Values = result;
             this.Decimals = decimals;
             this.AbbreviationOfFormula = abbrevation;
-            this.Tags = new List<string>();
+            this.Tags = new List<string>(Enumerable.Repeat(string.Empty, this.Values.Count));
             this.NameOfSpectrum = nameOfSpectrum;
         }
 

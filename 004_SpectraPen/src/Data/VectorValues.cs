@@ -219,15 +219,16 @@ namespace SpectraPen.Data
 
         public static int DecimalNumbers(double number)
         {
-            // The separator is looked up from the current culture's currency settings. For
-            // example, 2.5 gives 1 and 3 gives 0.
+            // The separator is looked up from the current culture's currency settings, and the
+            // digits are counted in the decimal's text. For example, 2.5 gives 1, 3 gives 0 and
+            // 0.00001 gives 5.
             var separator = Convert.ToChar(CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator);
             var numberDecimal = Convert.ToDecimal(number);
             var sNumber = numberDecimal.ToString();
 
             if (sNumber.Contains(separator))
             {
-                var splitNumber = number.ToString().Split(separator);
+                var splitNumber = sNumber.Split(separator);
                 return Convert.ToInt16(splitNumber[1].Length);
             }
 

@@ -467,7 +467,7 @@ namespace SpectraPen.Form
             // 
             this.saveFileDialogJson.DefaultExt = "json";
             this.saveFileDialogJson.FileName = "New json file";
-            this.saveFileDialogJson.Filter = "Json Files| *.json, *.JSON";
+            this.saveFileDialogJson.Filter = "Json Files|*.json;*.JSON";
             // 
             // MainForm
             // 

@@ -176,12 +176,6 @@ namespace SpectraPen.Form
                     log.Error(exce);
                     LogParsingData(msg.Data);
                 }
-                // Runs once the parse worker has been started, not after it finishes; the worker
-                // only uses the already decoded raw object.
-                if (Setting.ReadAutoErase())
-                {
-                    MemoryErase();
-                }
             }
             catch (Exception e)
             {
@@ -403,34 +397,35 @@ namespace SpectraPen.Form
         }
 
         /// <summary>
-        /// Saves the selected tab's SpectrumView data. The online control tab has no SpectrumView
-        /// in Tag, hence the early return.
+        /// Saves the selected tab's SpectrumView data and tells whether it was saved. The online
+        /// control tab has no SpectrumView in Tag, hence the early return.
         /// </summary>
-        private void SaveActualPage()
+        private bool SaveActualPage()
         {
             var page = TabView.SelectedTab;
             if (page.Name == ONLINE_CONTROL_TEXT)
             {
-                return;
+                return false;
             }
 
             if (page == null)
-                return;
+                return false;
 
             if (saveFileDialogSpectrum.ShowDialog() != DialogResult.OK)
-                return;
+                return false;
 
             string name = saveFileDialogSpectrum.FileName;
 
             //save
             var control = (SpectrumView)page.Tag;
             if (control == null)
-                return;
+                return false;
 
             control.Data.SaveTo(name);
             // Renaming the tab away from MEASURE_DATA_TEXT is what stops CheckSaveData treating a
             // download as unsaved.
             page.Text = name;
+            return true;
         }
 
         private void LoadFromFile()
@@ -472,7 +467,9 @@ namespace SpectraPen.Form
                     switch (CheckSaveData(page, false))
                     {
                         case CustomDialogResult.Yes:
-                            SavePage(page);
+                            // A save that was not made keeps the page open.
+                            if (!SavePage(page))
+                                return;
                             break;
                         case CustomDialogResult.No:
                             break;
@@ -518,8 +515,9 @@ namespace SpectraPen.Form
                     if (result == CustomDialogResult.NoToAll)
                         break;
 
-                    if (result == CustomDialogResult.Yes)
-                        SavePage(p);
+                    // A save that was not made cancels, so nothing unsaved is closed.
+                    if (result == CustomDialogResult.Yes && !SavePage(p))
+                        return CustomDialogResult.Cancel;
                 }
             }
             return result;
@@ -561,11 +559,11 @@ namespace SpectraPen.Form
             return System.Windows.Forms.MessageBox.Show(text, caption, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question).GetCloseAllResult();
         }
 
-        private void SavePage(TabPage page)
+        private bool SavePage(TabPage page)
         {
             // SaveActualPage works on the selected tab, so the page has to be selected first.
             TabView.SelectedTab = page;
-            SaveActualPage();
+            return SaveActualPage();
         }
 
         private void closeAllToolStripMenuItem_Click(object sender, EventArgs e)
@@ -842,6 +840,7 @@ namespace SpectraPen.Form
             catch (Exception ex)
             {
                 System.Windows.Forms.MessageBox.Show(ex.Message.ToString());
+                return;
             }
 
             this.dialogS.Canceled += buttonCancel_Click;
@@ -900,7 +899,8 @@ namespace SpectraPen.Form
                 var enter = new Authentication() { StartPosition = FormStartPosition.CenterParent };
                 using (enter)
                 {
-                    enter.ShowDialog(this);
+                    // The send runs on a worker, so its dialogs are shown on the window's thread.
+                    Invoke(new MethodInvoker(() => enter.ShowDialog(this)));
                     if (enter.UserName == null || enter.Company == null || enter.Password == null)
                         return false;
                     enter.Hide();
@@ -912,8 +912,9 @@ namespace SpectraPen.Form
                     HttpWebRequest request = (HttpWebRequest)WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["UploadAddress"]);
                     ServicePointManager.ServerCertificateValidationCallback += new RemoteCertificateValidationCallback(AcceptAllCertifications);
                     string jasonContent = "{\"userName\":" + enter.UserName + ",\"password\":" + enter.Password + ",\"companyName\":" + enter.Company + ",\"jsonData\":" + json + "}";
+                    // The form value is URL-encoded, so no character of it can end the field.
                     string jsonRequest = "jsonQuery=";
-                    jsonRequest += jasonContent;
+                    jsonRequest += WebUtility.UrlEncode(jasonContent);
                     byte[] sentData = System.Text.Encoding.UTF8.GetBytes(jsonRequest);
                     Check(worker, e);
 
@@ -939,23 +940,24 @@ namespace SpectraPen.Form
                     }
                     // The reply body must be a number that fits Int16. Any other text throws
                     // FormatException, which the general catch turns into another attempt.
-                    dialog = ConnectionDialogs(System.Convert.ToInt16(responseData));
+                    short response = System.Convert.ToInt16(responseData);
+                    dialog = (DialogResult)Invoke(new Func<DialogResult>(() => ConnectionDialogs(response)));
                 }
                 catch (UriFormatException uriFail)
                 {
-                    System.Windows.Forms.MessageBox.Show(uriFail.Message.ToString(), "Spectrapen", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    Invoke(new MethodInvoker(() => System.Windows.Forms.MessageBox.Show(uriFail.Message.ToString(), "Spectrapen", MessageBoxButtons.OK, MessageBoxIcon.Error)));
                     log.Error(uriFail);
                     continue;
                 }
                 catch (IOException streamFail)
                 {
-                    System.Windows.Forms.MessageBox.Show(streamFail.Message.ToString(), "Spectrapen", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    Invoke(new MethodInvoker(() => System.Windows.Forms.MessageBox.Show(streamFail.Message.ToString(), "Spectrapen", MessageBoxButtons.OK, MessageBoxIcon.Error)));
                     log.Error(streamFail);
                     continue;
                 }
                 catch (Exception fail)
                 {
-                    System.Windows.Forms.MessageBox.Show(fail.Message.ToString(), "Spectrapen", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    Invoke(new MethodInvoker(() => System.Windows.Forms.MessageBox.Show(fail.Message.ToString(), "Spectrapen", MessageBoxButtons.OK, MessageBoxIcon.Error)));
                     log.Error(fail);
                     continue;
                 }
@@ -1063,6 +1065,12 @@ namespace SpectraPen.Form
                 // finished.
                 TabView.TabPages.Add((TabPage)e.Result);
                 TabView.SelectTab((TabPage)e.Result);
+                // The device memory is erased only once its data stands in a tab; a failed or
+                // cancelled parse leaves it on the device.
+                if (Setting.ReadAutoErase())
+                {
+                    MemoryErase();
+                }
             }
             catch (Exception finish)
             {

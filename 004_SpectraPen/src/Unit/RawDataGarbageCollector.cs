@@ -75,6 +75,8 @@ namespace SpectraPen.Unit
 
                 if (!PointToSomewhere(map, data.MeasureData[i]))
                 {
+                    // A removed RAW leaves the map too, so its DARK no longer counts as used.
+                    map.Remove(data.MeasureData[i]);
                     RemoveItem(i);
                 }
             }

@@ -13,9 +13,9 @@ namespace SpectraPen.Data.ExportClasses
 
         public override void Export(TextWriter writer, SpectraPen.Unit.Data.ExportClasses.ExportSettings exportSettings)
         {
-            // The header row has nine fields after the section name, with no separator after
-            // "Result". Each data row below must write its fields in the same order.
-            writer.Write(spectrumName + this.listSeparator);
+            // The section name stands on a line of its own, so the header row's nine fields, with
+            // no separator after "Result", line up with the data rows below.
+            writer.WriteLine(spectrumName + this.listSeparator);
 
             writer.Write("Type");
             writer.Write(listSeparator);

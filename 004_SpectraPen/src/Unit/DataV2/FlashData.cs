@@ -63,7 +63,8 @@ namespace SpectraPen.Unit.DataV2
             json.Append("\"emmission\":" + Emission.ToString() + ",");
             json.Append("\"gps\":\"");
             json.Append(this.GetGPS() == null ? "\"," : this.GetGPS().ToString() + "\",");
-            json.Append("\"result\":" + Result);
+            // A result that is no finite number, as a division by zero gives, is written as null.
+            json.Append("\"result\":" + (double.TryParse(Result, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double result) && !double.IsNaN(result) && !double.IsInfinity(result) ? Result : "null"));
 
             json.Append('}');
             return json.ToString();

@@ -72,7 +72,7 @@ namespace SpectraPen.Unit.DataV2
             public GpsLongitude(double value)
             {
                 Degrees = (int)value;
-                Minutes = (Math.Abs(value) - Degrees) * 60;
+                Minutes = (Math.Abs(value) - Math.Abs(Degrees)) * 60;
                 Value = value;
                 Type = value > 0 ? 'E' : 'W';
             }
@@ -105,7 +105,7 @@ namespace SpectraPen.Unit.DataV2
             public GpsLatitude(double value)
             {
                 Degrees = (int)value;
-                Minutes = (Math.Abs(value) - Degrees) * 60;
+                Minutes = (Math.Abs(value) - Math.Abs(Degrees)) * 60;
                 Value = value;
                 Type = value > 0 ? 'N' : 'S';
             }
@@ -461,7 +461,7 @@ namespace SpectraPen.Unit.DataV2
         /// </summary>
         public static GpsData.GpsLongitude ToLongitude(uint value)
         {
-            int dd = ((int)value & unchecked((int)0xFF000000)) >> 24;
+            int dd = (int)((value & 0xFF000000) >> 24);
             int sign = ((int)value & 0x800000) >> 23;
             int mm = ((int)value & 0x7F0000) >> 16;
             int hh = ((int)value & 0xFF00) >> 8;
@@ -478,7 +478,7 @@ namespace SpectraPen.Unit.DataV2
         /// </summary>
         public static GpsData.GpsLatitude ToLatitude(uint value)
         {
-            int dd = ((int)value & unchecked((int)0xFF000000)) >> 24;
+            int dd = (int)((value & 0xFF000000) >> 24);
             int sign = ((int)value & 0x800000) >> 23;
             int mm = ((int)value & 0x7F0000) >> 16;
             int hh = ((int)value & 0xFF00) >> 8;
@@ -516,7 +516,7 @@ namespace SpectraPen.Unit.DataV2
 
         public static GpsData.GpsLongitude ToLongitude(uint value)
         {
-            int dd = ((int)value & unchecked((int)0xFF000000)) >> 24;
+            int dd = (int)((value & 0xFF000000) >> 24);
             int sign = ((int)value & 0x800000) >> 23;
             int mm = ((int)value & 0x7F0000) >> 16;
             int hh = ((int)value & 0xFF00) >> 8;
@@ -530,7 +530,7 @@ namespace SpectraPen.Unit.DataV2
 
         public static GpsData.GpsLatitude ToLatitude(uint value)
         {
-            int dd = ((int)value & unchecked((int)0xFF000000)) >> 24;
+            int dd = (int)((value & 0xFF000000) >> 24);
             int sign = ((int)value & 0x800000) >> 23;
             int mm = ((int)value & 0x7F0000) >> 16;
             int hh = ((int)value & 0xFF00) >> 8;

@@ -101,10 +101,10 @@ namespace SpectraPen.Unit.Data.ExportClasses
                                     //Format date time row
                                     const int DATE_TIME_LOOKUP_TOP_ROWS = 10;
                                     // Checks column A of rows 1 to 9 only and formats the first
-                                    // row whose label starts with "Time".
+                                    // row whose label starts with "Time"; a number there is no label.
                                     for (int rowIndex = 1; rowIndex < DATE_TIME_LOOKUP_TOP_ROWS; rowIndex++)
                                     {
-                                        string rowName = (string)worksheet.GetValue(rowIndex, 1);
+                                        string rowName = worksheet.GetValue(rowIndex, 1) as string;
                                         if (!string.IsNullOrEmpty(rowName) && rowName.StartsWith(ExcelExportSettings.DATE_TIME_ROW))
                                         {
                                             worksheet.Row(rowIndex).Style.Numberformat.Format = ExcelExportSettings.DATE_TIME_FORMAT;

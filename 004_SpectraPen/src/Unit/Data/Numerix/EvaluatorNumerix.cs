@@ -24,8 +24,8 @@ namespace SpectraPen.Unit.Data.Numerix
         public EvaluatorNumerix(string filePath)
             : this()
         {
-            // Lines are split only on Environment.NewLine, which is CR LF on Windows.
-            string[] lines = System.IO.File.ReadAllText(filePath).Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+            // Lines end with CR LF or with LF alone, whatever the system.
+            string[] lines = System.IO.File.ReadAllText(filePath).Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
             ParseFormulas(lines);
         }
 

@@ -148,6 +148,9 @@ namespace SpectraPen.Unit.Data.Numerix
                     if (index == -1)
                         break;
 
+                    // Past the end unless a closing bracket follows, so an integral without one
+                    // ends the search.
+                    start = fixedFormula.Length;
                     //go through every char from start of integral function
                     for (int i = index; i < fixedFormula.Length; i++)
                     {
