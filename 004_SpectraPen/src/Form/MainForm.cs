@@ -165,6 +165,8 @@ namespace SpectraPen.Form
                     var raw = new SpectraPen.Unit.DataV2.RawDataV2(data, DeviceInfo, device.Cfg.device.sconst, device.Cfg.device.iconst);
                     var view = new TabPage(MEASURE_DATA_TEXT);
                     var arg = new Arguments(raw, view);
+                    // The dialog is reused, so the handler is removed before it is added again.
+                    dialogP.Canceled -= buttonCancel_Click;
                     dialogP.Canceled += buttonCancel_Click;
                     dialogP.ChangeLabel = "Reading data...";
                     dialogP.Show();
@@ -438,6 +440,7 @@ namespace SpectraPen.Form
             // loads.
             var msgArgument = new Arguments(new System.Windows.Forms.TabPage(filename), filename);
 
+            this.dialogL.Canceled -= buttonCancel_Click;
             this.dialogL.Canceled += buttonCancel_Click;
             this.dialogL.ChangeLabel = "Loading data...";
             try
@@ -611,7 +614,7 @@ namespace SpectraPen.Form
                     return;
                 }
                 IReadOnlyCollection<Unit.Data.ExportClasses.ExportItem> exportItems = dlg.ExportItems;
-                if (exportItems.Count < 0)
+                if (exportItems.Count == 0)
                     return;
                 
                 var dlgFileSettings = new ExportFileSettingsForm() { FormBorderStyle = FormBorderStyle.FixedToolWindow, StartPosition = FormStartPosition.CenterParent };
@@ -843,6 +846,7 @@ namespace SpectraPen.Form
                 return;
             }
 
+            this.dialogS.Canceled -= buttonCancel_Click;
             this.dialogS.Canceled += buttonCancel_Click;
             this.dialogS.ChangeLabel = "Sending data...";
             try
@@ -871,6 +875,7 @@ namespace SpectraPen.Form
                 return;
 
             string jsonData = view.Data.ToJSON();
+            this.dialogS.Canceled -= buttonCancel_Click;
             this.dialogS.Canceled += buttonCancel_Click;
             this.dialogS.ChangeLabel = "Sending data...";
             try
@@ -1195,6 +1200,7 @@ namespace SpectraPen.Form
         {
             if (e.Error != null)
             {
+                this.dialogS.Hide();
                 System.Windows.Forms.MessageBox.Show(e.Error.Message.ToString());
                 log.Error(e.Error);
                 return;
