@@ -298,7 +298,7 @@ namespace OnlineControl
 				// key or non-string Admin value, or any registry error, gives false; only the string
 				// "1" counts.
 				Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\SOLRENEX\\SpectraPen");
-				value = regKey.GetValue("Admin") as string;
+				value = (string)regKey.GetValue("Admin");
 				regKey.Close();
 			}
 			catch (Exception)
