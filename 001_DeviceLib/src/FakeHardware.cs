@@ -95,12 +95,12 @@ namespace DeviceLib
             sp.ID = t;
             sp.Reference = reference;
             sp.Gps = new GpsItem(sp.Time, new GpsCoor(10, 102, 'v'), new GpsCoor(10, 102, 'd'));
-            using (Stream ms = new MemoryStream(Memory, ML, Memory.Count() - ML))
+            using (Stream ms = new MemoryStream(Memory, ML, Memory.Length - ML))
             {
                 BinaryWriter bw = new BinaryWriter(ms);
-                int fis = ML + sp.FakeSaveTo(bw);
+                int address = ML + sp.FakeSaveTo(bw);
                 ML += (int) ms.Position;
-                return fis;
+                return address;
             }
         }
 
@@ -137,63 +137,43 @@ namespace DeviceLib
             if (len >= 2)
             {
                 // write hardware rutine
-                if (data[0] == (int) 'W' && data[1] ==
-                    (int) ('H')) WH(); // read String
-                if (data[0] == (int) 'V' && data[1] ==
-                    (int) ('E')) VE(); // read String
-                if (data[0] == (int) 'D' && data[1] ==
-                    (int) ('I')) DI(); // read String
-                if (data[0] == (int) 'R' && data[1] ==
-                    (int) ('B')) RunBoot();
-                if (data[0] == (int) 'P' && data[1] ==
-                    (int) ('E')) ProgramErase();
-                if (data[0] == (int) 'P' && data[1] ==
-                    (int) ('W')) ProgramWrite(len, data);
-                if (data[0] == (int) 'P' && data[1] ==
-                    (int) ('C')) ProgramComplete();
-                if (data[0] == (int) 'R' && data[1] == (int) ('N')) RunNormal();
+                if (data[0] == 'W' && data[1] == 'H') WH(); // read String
+                if (data[0] == 'V' && data[1] == 'E') VE(); // read String
+                if (data[0] == 'D' && data[1] == 'I') DI(); // read String
+                if (data[0] == 'R' && data[1] == 'B') RunBoot();
+                if (data[0] == 'P' && data[1] == 'E') ProgramErase();
+                if (data[0] == 'P' && data[1] == 'W') ProgramWrite(len, data);
+                if (data[0] == 'P' && data[1] == 'C') ProgramComplete();
+                if (data[0] == 'R' && data[1] == 'N') RunNormal();
                 // memory handling
-                if (data[0] == (int) 'M' && data[1] ==
-                    (int) ('L')) MemLast();
-                if (data[0] == (int) 'M' && data[1] ==
-                    (int) ('R')) ReadMem(data);
-                if (data[0] == (int) 'M' && data[1] ==
-                    (int) ('S')) MemSize();
-                if (data[0] == (int) 'M' && data[1] ==
-                    (int) ('E')) MemErase();
+                if (data[0] == 'M' && data[1] == 'L') MemLast();
+                if (data[0] == 'M' && data[1] == 'R') ReadMem(data);
+                if (data[0] == 'M' && data[1] == 'S') MemSize();
+                if (data[0] == 'M' && data[1] == 'E') MemErase();
 
                 // app handling
-                if (data[0] == (int) 'O' && data[1] ==
-                    (int) ('C')) OC(); // OC query
+                if (data[0] == 'O' && data[1] == 'C') OC(); // OC query
                 // RC commands are told apart by the third byte. The RC8/RC9/RD/RH/RG/RF forms
                 // compare six bytes.
-                if (data[0] == (int) 'R' && data[1] == (int) ('C') && data[2] == (int) ('1')) WaitPAR();
-                if (data[0] == (int) 'R' && data[1] == (int) ('C') && data[2] == (int) ('2')) SCOPE();
-                if (data[0] == (int) 'R' && data[1] == (int) ('C') && data[2] == (int) ('3')) GetTime();
-                if (data[0] == (int) 'R' && data[1] == (int) ('C') && data[2] == (int) ('4')) SetTime();
+                if (data[0] == 'R' && data[1] == 'C' && data[2] == '1') WaitPAR();
+                if (data[0] == 'R' && data[1] == 'C' && data[2] == '2') SCOPE();
+                if (data[0] == 'R' && data[1] == 'C' && data[2] == '3') GetTime();
+                if (data[0] == 'R' && data[1] == 'C' && data[2] == '4') SetTime();
                 if (data[0] == 'R' && data[1] == 'C' && data[2] == '5') GetDoubleConst();
                 if (data[0] == 'R' && data[1] == 'C' && data[2] == '6') SetDoubleConst(data);
-                if (data[0] == (int) 'R' && data[1] == (int) ('I') && data[2] ==
-                    (int) ('T') && data[3] == (int) ('S')) SetIntegrationTime(data);
-                if (data[0] == (int) 'R' && data[1] == (int) ('I') && data[2] ==
-                    (int) ('T') && data[3] == (int) ('G')) GetIntegrationTime();
-                if (data[0] == (int) 'R' && data[1] == (int) ('C') && data[2] == (int) ('8')
-                    && data[3] == (int) ('2') && data[4] == (int) ('3') && data[5] == (int) ('4'))
+                if (data[0] == 'R' && data[1] == 'I' && data[2] == 'T' && data[3] == 'S') SetIntegrationTime(data);
+                if (data[0] == 'R' && data[1] == 'I' && data[2] == 'T' && data[3] == 'G') GetIntegrationTime();
+                if (data[0] == 'R' && data[1] == 'C' && data[2] == '8' && data[3] == '2' && data[4] == '3' && data[5] == '4')
                     GetCheckBoxValue();
-                if (data[0] == (int) 'R' && data[1] == (int) ('C') && data[2] == (int) ('9')
-                    && data[3] == (int) ('2') && data[4] == (int) ('3') && data[5] == (int) ('4'))
+                if (data[0] == 'R' && data[1] == 'C' && data[2] == '9' && data[3] == '2' && data[4] == '3' && data[5] == '4')
                     GetTrackBarValue();
-                if (data[0] == (int) 'R' && data[1] == (int) ('D') && data[2] == (int) ('1')
-                    && data[3] == (int) ('2') && data[4] == (int) ('3') && data[5] == (int) ('4'))
+                if (data[0] == 'R' && data[1] == 'D' && data[2] == '1' && data[3] == '2' && data[4] == '3' && data[5] == '4')
                     GetTrackBarValues();
-                if (data[0] == (int) 'R' && data[1] == (int) ('H') && data[2] == (int) ('2')
-                    && data[3] == (int) ('2') && data[4] == (int) ('3') && data[5] == (int) ('5'))
+                if (data[0] == 'R' && data[1] == 'H' && data[2] == '2' && data[3] == '2' && data[4] == '3' && data[5] == '5')
                     SetTrackBarValue();
-                if (data[0] == (int) 'R' && data[1] == (int) ('G') && data[2] == (int) ('1')
-                    && data[3] == (int) ('2') && data[4] == (int) ('3') && data[5] == (int) ('5'))
+                if (data[0] == 'R' && data[1] == 'G' && data[2] == '1' && data[3] == '2' && data[4] == '3' && data[5] == '5')
                     SetCheckBoxValue();
-                if (data[0] == (int) 'R' && data[1] == (int) ('F') && data[2] == (int) ('2')
-                    && data[3] == (int) ('2') && data[4] == (int) ('4') && data[5] == (int) ('4'))
+                if (data[0] == 'R' && data[1] == 'F' && data[2] == '2' && data[3] == '2' && data[4] == '4' && data[5] == '4')
                     SetTrackBarValues();
             }
 
@@ -236,57 +216,53 @@ namespace DeviceLib
         private void ReadMem(byte[] data)
         {
             var offset = 2;
-            var spaddr_st = "";
-            for (; char.IsNumber((char) data[offset]); ++offset) spaddr_st += ((char) data[offset]).ToString();
+            var digits = "";
+            for (; char.IsNumber((char) data[offset]); ++offset) digits += (char) data[offset];
             ++offset;
-            int spaddr = Convert.ToInt32(spaddr_st), spaddr_en;
+            int address = Convert.ToInt32(digits), remaining;
 
-            spaddr_st = "";
-            for (; char.IsNumber((char) data[offset]); ++offset) spaddr_st += ((char) data[offset]).ToString();
-            spaddr_en = Convert.ToInt32(spaddr_st) - spaddr;
+            digits = "";
+            for (; char.IsNumber((char) data[offset]); ++offset) digits += (char) data[offset];
+            remaining = Convert.ToInt32(digits) - address;
 
-            while (spaddr_en > 0)
+            while (remaining > 0)
             {
-                var trans = spaddr_en > 256 ? 256 : spaddr_en;
-                byte cs = 0;
-                var block = new byte[trans];
-                for (var i = 0; i < trans; ++i)
+                var count = remaining > 256 ? 256 : remaining;
+                byte checksum = 0;
+                var block = new byte[count];
+                for (var i = 0; i < count; ++i)
                 {
-                    block[i] = Memory[spaddr + i];
-                    cs += block[i];
+                    block[i] = Memory[address + i];
+                    checksum += block[i];
                     AddByte(block[i]);
                 }
 
                 // The checksum makes the block plus checksum sum to zero mod 256. For example, a
                 // block sum of 0x30 gives 0xD0, and 0x30 + 0xD0 = 0x100.
-                cs = (byte) ((256 - cs) & 0xff);
-                AddByte(cs);
+                checksum = (byte) ((256 - checksum) & 0xff);
+                AddByte(checksum);
 
-                spaddr_en -= trans;
-                spaddr += trans;
+                remaining -= count;
+                address += count;
             }
         }
 
         private void MemSize()
         {
             Clear();
-            // This is a fixed value, the length of Memory.
-            var text = "65536";
-            AddText(text);
+            AddText(Memory.Length.ToString());
         }
 
         private void MemLast()
         {
             Clear();
-            var text = ML.ToString();
-            AddText(text);
+            AddText(ML.ToString());
         }
 
         private void ProgramComplete()
         {
             Clear();
-            var text = "OK";
-            AddText(text);
+            AddText("OK");
         }
 
         private void ProgramWrite(int len, byte[] data)
@@ -294,8 +270,7 @@ namespace DeviceLib
             Thread.Sleep(10);
 
             Clear();
-            var text = "OK";
-            AddText(text);
+            AddText("OK");
         }
 
         private void OC()
@@ -303,16 +278,15 @@ namespace DeviceLib
             Clear();
 
             // Reads online.xml next to the executable, which is where CheckIfFileExist places it.
-            // The frame is ID 0x01, a 4-byte little-endian length, the ASCII text, then the 0 end
-            // byte. The character count equals the byte count only for ASCII text.
+            // The frame is a text record (its type byte, a 4-byte little-endian length, the ASCII
+            // text), then the 0 end byte. The character count equals the byte count only for ASCII
+            // text.
             var text = File.ReadAllText(Path.GetDirectoryName(Application.ExecutablePath) + "\\online.xml");
 
-            var ID = (byte) 0x01;
-            var length = (int) text.Length;
-            var lengthByte = BitConverter.GetBytes(length);
+            var lengthByte = BitConverter.GetBytes(text.Length);
             var xml = Encoding.ASCII.GetBytes(text);
 
-            AddByte(ID);
+            AddByte((byte) Command.ValueID.Str);
             for (var i = 0; i < lengthByte.Length; ++i) AddByte(lengthByte[i]);
             for (var i = 0; i < xml.Length; ++i) AddByte(xml[i]);
 
@@ -327,7 +301,7 @@ namespace DeviceLib
             AddText(text);
             // WH, VE and DI replies are zero-terminated strings, matching ReadString, which stops
             // at 0.
-            Respond.Add(0x00);
+            AddEndByte();
         }
 
         private void VE()
@@ -335,7 +309,7 @@ namespace DeviceLib
             Clear();
             var text = "1.4.0.0";
             AddText(text);
-            Respond.Add(0x00);
+            AddEndByte();
         }
 
         private void DI()
@@ -344,7 +318,7 @@ namespace DeviceLib
             var text =
                 "{device:{type:\"LM500-VIS\",front:\"Cosine corrector\",hw:\"2\",spectrometer:\"C11009MA\",led:\"-\",filters:\"-\",fw:\"12\",sconst:[3.2412E+02,1.8882E+00,1.1691E-05,-1.1118E-06,2.2360E-10,1.4351E-12],iconst:[6.6749E-04,-6.3284E-02,1.9865E-03,-3.1659E-05,2.7552E-07,-1.3186E-09,3.2679E-12,-3.2824E-15],lconst:[8.2007E-01,0.0000E+00,-2.9253E-10,2.2595E-15],tconst:[-2.2099E-07],serial:\"SN-SP-037\"}}";
             AddText(text);
-            Respond.Add(0x00);
+            AddEndByte();
         }
 
         private string RealOnlineConfig()
@@ -400,8 +374,7 @@ namespace DeviceLib
         private void ProgramErase()
         {
             Clear();
-            var text = "OK";
-            AddText(text);
+            AddText("OK");
         }
 
         public void Clear()
@@ -432,26 +405,25 @@ namespace DeviceLib
             // Each typed record is one type byte (0x01 char, 0x02 short, 0x03 int, 0x04 float,
             // 0x05 double), a 4-byte count, then the values. This reply is an int record holding
             // 100, followed by one random float.
-            var ID = (byte) 0x03; //int
-            var version16 = (int) 0x01;
-            var number = (uint) 0x64; //100
-            var nrByte = BitConverter.GetBytes(version16);
+            var type = (byte) Command.ValueID.Uint;
+            var count = 1;
+            var number = 100u;
+            var countBytes = BitConverter.GetBytes(count);
             var num = BitConverter.GetBytes(number);
 
-            AddByte(ID);
+            AddByte(type);
 
-            for (var i = 0; i < nrByte.Length; ++i) AddByte(nrByte[i]);
+            for (var i = 0; i < countBytes.Length; ++i) AddByte(countBytes[i]);
             for (var i = 0; i < num.Length; ++i) AddByte(num[i]);
 
-            ID = (byte) 0x04;
-            version16 = (int) 0x01;
+            type = (byte) Command.ValueID.Float;
             var value = (float) new Random().Next(10000, 50000);
-            nrByte = BitConverter.GetBytes(version16);
+            countBytes = BitConverter.GetBytes(count);
             num = BitConverter.GetBytes(value);
 
-            AddByte(ID);
+            AddByte(type);
 
-            for (var i = 0; i < nrByte.Length; ++i) AddByte(nrByte[i]);
+            for (var i = 0; i < countBytes.Length; ++i) AddByte(countBytes[i]);
             for (var i = 0; i < num.Length; ++i) AddByte(num[i]);
 
             AddEndByte();
@@ -475,18 +447,18 @@ namespace DeviceLib
             
             Clear();
             
-            var ID = (byte) 0x07;
-            var time = (int)  5000;
-            var randomBytes = BitConverter.GetBytes(time);
+            var type = (byte) Command.ValueID.Wait;
+            var time = 5000;
+            var timeBytes = BitConverter.GetBytes(time);
 
-            AddByte(ID);
-            for (var i = 0; i < randomBytes.Length; ++i) AddByte(randomBytes[i]);
+            AddByte(type);
+            for (var i = 0; i < timeBytes.Length; ++i) AddByte(timeBytes[i]);
             
             AddEndByte();
         
-            var Message = await WaitingAsync();
+            var reply = await WaitingAsync();
 
-            AwaitRespond.AddRange(Message);
+            AwaitRespond.AddRange(reply);
             AwaitRespond.Add(0x00);
         }
 
@@ -505,26 +477,25 @@ namespace DeviceLib
 
                 var message = new List<byte>();
                 stopwatch.Stop();
-                var ID = (byte) 0x03; //int
-                var version16 = (int) 0x01;
-                var number = (uint) 0x64; //100
-                var nrByte = BitConverter.GetBytes(version16);
+                var type = (byte) Command.ValueID.Uint;
+                var count = 1;
+                var number = 100u;
+                var countBytes = BitConverter.GetBytes(count);
                 var num = BitConverter.GetBytes(number);
 
                 // The reply is built apart from Respond, which the host may be reading meanwhile.
-                message.Add(ID);
-                message.AddRange(nrByte);
+                message.Add(type);
+                message.AddRange(countBytes);
                 message.AddRange(num);
 
-                ID = (byte) 0x04;
-                version16 = (int) 0x01;
+                type = (byte) Command.ValueID.Float;
                 var value = (float) new Random().Next(10000, 50000);
-                nrByte = BitConverter.GetBytes(version16);
+                countBytes = BitConverter.GetBytes(count);
                 num = BitConverter.GetBytes(value);
 
-                message.Add(ID);
+                message.Add(type);
 
-                message.AddRange(nrByte);
+                message.AddRange(countBytes);
                 message.AddRange(num);
 
                 return message.ToArray();
@@ -535,16 +506,16 @@ namespace DeviceLib
         {
             Clear();
 
-            var ID = (byte) 0x03; //int
-            var version16 = (int) 0x01;
+            var type = (byte) Command.ValueID.Uint;
+            var count = 1;
             // The value is written as 4 bytes, as an int record holds, after a count of 1.
             var number = (uint) integrationTime;
-            var nrByte = BitConverter.GetBytes(version16);
+            var countBytes = BitConverter.GetBytes(count);
             var num = BitConverter.GetBytes(number);
 
-            AddByte(ID);
+            AddByte(type);
 
-            for (var i = 0; i < nrByte.Length; ++i) AddByte(nrByte[i]);
+            for (var i = 0; i < countBytes.Length; ++i) AddByte(countBytes[i]);
             for (var i = 0; i < num.Length; ++i) AddByte(num[i]);
 
             AddEndByte();
@@ -565,15 +536,15 @@ namespace DeviceLib
         {
             Clear();
 
-            var ID = (byte) 0x03; //int
-            var version16 = (int) 0x01;
-            var number = (uint) 100; //100
-            var nrByte = BitConverter.GetBytes(version16);
+            var type = (byte) Command.ValueID.Uint;
+            var count = 1;
+            var number = 100u;
+            var countBytes = BitConverter.GetBytes(count);
             var num = BitConverter.GetBytes(number);
 
-            AddByte(ID);
+            AddByte(type);
 
-            for (var i = 0; i < nrByte.Length; ++i) AddByte(nrByte[i]);
+            for (var i = 0; i < countBytes.Length; ++i) AddByte(countBytes[i]);
             for (var i = 0; i < num.Length; ++i) AddByte(num[i]);
 
             // Holds 256 random float samples between 1.1234 and about 5.1455, copied raw with
@@ -582,15 +553,15 @@ namespace DeviceLib
             var pixel = 256;
             var scope = new float[pixel];
 
-            ID = (byte) 0x04; //float
+            type = (byte) Command.ValueID.Float;
             var random = new Random();
             for (var i = 0; i < scope.Length; ++i) scope[i] = random.Next(11234, 51456) / 10000f;
             var scopeByte = new byte[scope.Length * 4];
-            nrByte = BitConverter.GetBytes(scope.Length);
+            countBytes = BitConverter.GetBytes(scope.Length);
             Buffer.BlockCopy(scope, 0, scopeByte, 0, scopeByte.Length);
 
-            AddByte(ID);
-            for (var i = 0; i < nrByte.Length; ++i) AddByte(nrByte[i]);
+            AddByte(type);
+            for (var i = 0; i < countBytes.Length; ++i) AddByte(countBytes[i]);
             for (var i = 0; i < scopeByte.Length; ++i) AddByte(scopeByte[i]);
 
             AddEndByte();
@@ -600,7 +571,7 @@ namespace DeviceLib
         {
             Clear();
 
-            var ID = (byte) 0x02;
+            var type = (byte) Command.ValueID.Ushort;
             // Holds six ushorts: year, month, day, hour, minute and a fixed 3. That makes 12
             // bytes, preceded by a count of 6.
             ushort[] time = {
@@ -616,7 +587,7 @@ namespace DeviceLib
             Buffer.BlockCopy(time, 0, timeByte, 0, timeByte.Length);
             var timeSize = BitConverter.GetBytes(time.Length);
 
-            AddByte(ID);
+            AddByte(type);
             for (var i = 0; i < timeSize.Length; ++i) AddByte(timeSize[i]);
             for (var i = 0; i < timeByte.Length; ++i) AddByte(timeByte[i]);
 
@@ -627,12 +598,12 @@ namespace DeviceLib
         {
             Clear();
 
-            var ID = (byte) 0x01; //char
+            var type = (byte) Command.ValueID.Str;
             var message = "OK";
             var messageSize = BitConverter.GetBytes(message.Length);
             var messageByte = Encoding.ASCII.GetBytes(message.ToCharArray());
 
-            AddByte(ID);
+            AddByte(type);
             for (var i = 0; i < messageSize.Length; ++i) AddByte(messageSize[i]);
             for (var i = 0; i < messageByte.Length; ++i) AddByte(messageByte[i]);
 
@@ -643,12 +614,12 @@ namespace DeviceLib
         {
             Clear();
 
-            var ID = (byte) 0x01; //char
+            var type = (byte) Command.ValueID.Str;
             var message = "OK";
             var messageSize = BitConverter.GetBytes(message.Length);
             var messageByte = Encoding.ASCII.GetBytes(message.ToCharArray());
 
-            AddByte(ID);
+            AddByte(type);
             for (var i = 0; i < messageSize.Length; ++i) AddByte(messageSize[i]);
             for (var i = 0; i < messageByte.Length; ++i) AddByte(messageByte[i]);
 
@@ -664,7 +635,7 @@ namespace DeviceLib
             var i = 0;
             while (offset + 13 <= data.Length)
             {
-                if (data[offset] == (int) ('\x0005'))
+                if (data[offset] == (byte) Command.ValueID.Double)
                 {
                     offset += 5;
                     constants[i] = BitConverter.ToDouble(data, offset);
@@ -688,7 +659,7 @@ namespace DeviceLib
             var response = new List<byte>();
             foreach (var num in constants)
             {
-                response.Add(0x05); // double
+                response.Add((byte) Command.ValueID.Double);
                 response.AddRange(BitConverter.GetBytes(1));
                 response.AddRange(BitConverter.GetBytes(num));
             }
@@ -705,25 +676,25 @@ namespace DeviceLib
 
             var message = new List<byte>();
 
-            var IDchar = (byte) 0x01; // char
+            var IDchar = (byte) Command.ValueID.Str;
             var root = "third";
             message.Add(IDchar);
             message.AddRange(BitConverter.GetBytes(root.Length));
             message.AddRange(Encoding.ASCII.GetBytes(root));
 
-            var IDdouble = (byte) 0x05; // double
+            var IDdouble = (byte) Command.ValueID.Double;
             var form = 3.2357098663e-09;
             message.Add(IDdouble);
             message.AddRange(BitConverter.GetBytes(1));
             message.AddRange(BitConverter.GetBytes(form));
 
-            var IDnum = (byte) 0x03; // int
-            var num = (int) 2;
+            var IDnum = (byte) Command.ValueID.Uint;
+            var num = 2;
             message.Add(IDnum);
             message.AddRange(BitConverter.GetBytes(1));
             message.AddRange(BitConverter.GetBytes(num));
 
-            var IDshort = (byte) 0x02; // short
+            var IDshort = (byte) Command.ValueID.Ushort;
             var snum = (ushort) 4;
             message.Add(IDshort);
             message.AddRange(BitConverter.GetBytes(1));
@@ -769,15 +740,15 @@ namespace DeviceLib
         {
             Clear();
 
-            var ID = (byte) 0x03; //int
-            var version16 = (int) 0x01;
+            var type = (byte) Command.ValueID.Uint;
+            var count = 1;
             var number = (uint) new Random().Next(0, 99);
-            var nrByte = BitConverter.GetBytes(version16);
+            var countBytes = BitConverter.GetBytes(count);
             var num = BitConverter.GetBytes(number);
 
-            AddByte(ID);
+            AddByte(type);
 
-            for (var i = 0; i < nrByte.Length; ++i) AddByte(nrByte[i]);
+            for (var i = 0; i < countBytes.Length; ++i) AddByte(countBytes[i]);
             for (var i = 0; i < num.Length; ++i) AddByte(num[i]);
 
             AddEndByte();
@@ -787,15 +758,15 @@ namespace DeviceLib
         {
             Clear();
 
-            var ID = (byte) 0x01; //char
-            var version16 = (int) 0x01;
+            var type = (byte) Command.ValueID.Str;
+            var count = 1;
             var number = "1";
-            var nrByte = BitConverter.GetBytes(version16);
+            var countBytes = BitConverter.GetBytes(count);
             var num = Encoding.ASCII.GetBytes(number);
 
-            AddByte(ID);
+            AddByte(type);
 
-            for (var i = 0; i < nrByte.Length; ++i) AddByte(nrByte[i]);
+            for (var i = 0; i < countBytes.Length; ++i) AddByte(countBytes[i]);
             for (var i = 0; i < num.Length; ++i) AddByte(num[i]);
 
             AddEndByte();
@@ -807,18 +778,18 @@ namespace DeviceLib
         /// </summary>
         private void GetTrackBarValues()
         {
-            var x = new Random();
+            var random = new Random();
             for (var i = 0; i < 8; i++)
             {
-                var ID = (byte) 0x03; //int
-                var version16 = (int) 0x01;
-                var number = (uint) x.Next(0, 99);
-                var nrByte = BitConverter.GetBytes(version16);
+                var type = (byte) Command.ValueID.Uint;
+                var count = 1;
+                var number = (uint) random.Next(0, 99);
+                var countBytes = BitConverter.GetBytes(count);
                 var num = BitConverter.GetBytes(number);
 
-                AddByte(ID);
+                AddByte(type);
 
-                for (var j = 0; j < nrByte.Length; ++j) AddByte(nrByte[j]);
+                for (var j = 0; j < countBytes.Length; ++j) AddByte(countBytes[j]);
                 for (var j = 0; j < num.Length; ++j) AddByte(num[j]);
             }
 
@@ -829,12 +800,11 @@ namespace DeviceLib
         /// The file is copied only when it is missing, so an existing online.xml is kept. The
         /// source is help\online.xml under the grandparent of the working directory.
         /// </summary>
-        public static void CheckIfFileExist(string ExecutablePath)
+        public static void CheckIfFileExist(string executablePath)
         {
-            var onlinepath = ExecutablePath;
-            if (!File.Exists(onlinepath + "\\online.xml"))
+            if (!File.Exists(executablePath + "\\online.xml"))
                 File.Copy(Directory.GetParent(Directory.GetCurrentDirectory()).Parent.FullName + "\\help\\online.xml",
-                    onlinepath + "\\online.xml");
+                    executablePath + "\\online.xml");
         }
 
         private void SetTrackBarValue()
