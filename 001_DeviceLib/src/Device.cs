@@ -302,14 +302,14 @@ namespace DeviceLib
                     throw new Exception("Error in command PE");
 
                 // The file length is cast to int, so firmware is limited to int range.
-                int sentData = (Int32)bin.Length;
-                int Size1 = sentData;
+                int remainingData = (Int32)bin.Length;
+                int fileSize = remainingData;
                 int Address = 0;
                 Byte[] Pack = new Byte[packSize + 1];
 
-                while (sentData > 0)
+                while (remainingData > 0)
                 {
-                    int SendSize = (sentData > dataSize) ? dataSize : sentData;
+                    int SendSize = (remainingData > dataSize) ? dataSize : remainingData;
                     // Address counts packets, not bytes, split high byte first: packet 300 gives 1
                     // and 44.
                     Pack[0] = (Byte)(Address / 256);
@@ -326,10 +326,10 @@ namespace DeviceLib
                         throw new Exception("Error in command PW");
 
                     Address++;
-                    sentData -= SendSize;
+                    remainingData -= SendSize;
                     // For a 1000-byte file, 744 bytes remain after the first packet, giving
                     // round(25.6) = 26%.
-                    int Percent = (int)Math.Round(100 - 100.0f * sentData / Size1);
+                    int Percent = (int)Math.Round(100 - 100.0f * remainingData / fileSize);
                     Invoke(new Message(MessageID.Progress, string.Format("Upload {0}%", Percent)));
                 }
 
