@@ -47,7 +47,7 @@ namespace DeviceLib
             {
                 var ch = FHwd.ReadByte();
                 if ((ch == -1) || (ch == 0)) break;
-                str += ((char) ch).ToString();
+                str += (char) ch;
             }
 
             return str;
