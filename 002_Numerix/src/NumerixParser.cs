@@ -34,8 +34,7 @@ namespace Numerix
         public TNode Parse(string formula)
         {
             formula = PrepareFormula(formula);
-            TNode root = CreateTree(formula);
-            return root;
+            return CreateTree(formula);
         }
 
         #endregion
@@ -170,11 +169,9 @@ namespace Numerix
         /// </summary>
         private AFunction FindFunction(string formula, out int operatorIndex)
         {
-            AFunction function = null;
-
-            function = FindInfixFunction(formula, out operatorIndex);
+            AFunction function = FindInfixFunction(formula, out operatorIndex);
             if (operatorIndex == 0)
-                function = FindPrefixFuction(formula);
+                function = FindPrefixFunction(formula);
 
             return function;
         }
@@ -183,7 +180,7 @@ namespace Numerix
         /// Only formulas starting with a letter can be prefix functions; a formula that is not
         /// wrapped as name(...) falls through to the array check.
         /// </summary>
-        private AFunction FindPrefixFuction(string formula)
+        private AFunction FindPrefixFunction(string formula)
         {
             AFunction function = null;
             if (!string.IsNullOrEmpty(formula) && char.IsLetter(formula[0]))
@@ -234,9 +231,7 @@ namespace Numerix
         private string DeleteOuterBrackets(string formula)
         {
             // Removes the first and last characters: "(a+b)" becomes "a+b".
-            string oldF = formula.Remove(0, 1);
-            string newF = oldF.Remove(formula.Length - 2);
-            return newF;
+            return formula.Remove(0, 1).Remove(formula.Length - 2);
         }
 
         /// <summary>
@@ -430,7 +425,7 @@ namespace Numerix
         private bool CheckNumberNode(string formula)
         {
             return Double.TryParse(formula, NumberStyles.Number,
-                CultureInfo.InvariantCulture, out double tmp);
+                CultureInfo.InvariantCulture, out _);
         }
         #endregion
 

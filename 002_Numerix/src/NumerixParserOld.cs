@@ -105,17 +105,16 @@ namespace Numerix
 
         private AFunction FindFunction(string formula, out int operatorIndex)
         {
-            AFunction function = null;
-            function = FindInfixFunction(formula, out operatorIndex);
+            AFunction function = FindInfixFunction(formula, out operatorIndex);
             // An operator at index 0 counts as no infix operator, so a leading sign falls through
             // to prefix-function parsing.
             if (operatorIndex == 0)
-                function = FindPrefixFuction(formula);
+                function = FindPrefixFunction(formula);
             return function;
         }
 
         //get function such as: sin(...), Sum([...]), Avg({...})
-        private AFunction FindPrefixFuction(string formula)
+        private AFunction FindPrefixFunction(string formula)
         {
             AFunction res = null;
             if (!string.IsNullOrEmpty(formula) && Char.IsLetter(formula[0]))
@@ -215,7 +214,7 @@ namespace Numerix
             for (int i = 0; i < formula.Length; i++)
             {
                 // Only operators outside round, square and curly brackets are counted. Of those, the
-                // one with the highest Priority becomes the root, and Aggregate keeps the earlier
+                // one with the highest Priority becomes the root, and Aggregate keeps the later
                 // index when priorities are equal.
                 if (cntOpen == 0)
                     if (_teacher.ContainsBaseName(formula[i].ToString()))
@@ -247,35 +246,35 @@ namespace Numerix
 
         private void CheckBrackets(string formula)
         {
-            int sholdShootBrace = 0;
-            int sholdShootSquareBracket = 0;
+            int roundBalance = 0;
+            int squareBalance = 0;
             for (int i = 0; i < formula.Length; i++)
             {
                 if (formula[i] == ')')
                 {
-                    sholdShootBrace--;
+                    roundBalance--;
                 }
                 else if (formula[i] == '(')
                 {
-                    sholdShootBrace++;
+                    roundBalance++;
                 }
 
                 if (formula[i] == '[')
                 {
-                    sholdShootSquareBracket--;
+                    squareBalance--;
                 }
                 else if (formula[i] == ']')
                 {
-                    sholdShootSquareBracket++;
+                    squareBalance++;
                 }
             }
-            if (sholdShootBrace > 0)
+            if (roundBalance > 0)
                 throw new ArgumentException(") missing");
-            if (sholdShootBrace < 0)
+            if (roundBalance < 0)
                 throw new ArgumentException("( missing");
-            if (sholdShootSquareBracket > 0)
+            if (squareBalance > 0)
                 throw new ArgumentException("] missing");
-            if (sholdShootSquareBracket < 0)
+            if (squareBalance < 0)
                 throw new ArgumentException("[ missing");
         }
 
@@ -295,9 +294,7 @@ namespace Numerix
         }
         private bool CheckNumberNode(string formula)
         {
-            double res;
-
-            return double.TryParse(formula, NumberStyles.Number, CultureInfo.InvariantCulture, out res);
+            return double.TryParse(formula, NumberStyles.Number, CultureInfo.InvariantCulture, out _);
         }
         
     }
