@@ -73,13 +73,11 @@ namespace Numerix
         /// </summary>
         public bool FuncExist(string name)
         {
-            var existByBaseName = Teacher.ContainsBaseName(name);
-            if (existByBaseName)
-                return existByBaseName;
+            if (Teacher.ContainsBaseName(name))
+                return true;
 
-            var existByName = Teacher.ContainsKey(name);
-            if (existByName)
-                return existByName;
+            if (Teacher.ContainsKey(name))
+                return true;
 
             return false;
         }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Runtime.Remoting.Messaging;
 using System.Text;
 using System.Text.RegularExpressions;
 using Numerix.Contexts;
@@ -146,9 +145,7 @@ namespace Numerix
             ValidateResult valResult = ValidateSpecChars(formula); // Just create default validation results
             valResult.Valid = false;
 
-            char[] charArray = formula.ToCharArray();
-
-            foreach (char c in charArray)
+            foreach (char c in formula)
             {
                 if (c != ' ') // Leave the method if there is only spaces.
                 {
@@ -407,10 +404,6 @@ namespace Numerix
                         result.Valid = false;
 
                     }
-                }
-                else
-                {
-                    result.Valid = result.Valid;
                 }
             }
 
@@ -732,9 +725,9 @@ namespace Numerix
 
         public ValidateResult ValidateBracketsLegacy(string formula)
         {
-            int shootBackOut = 0;
-            int shootSquareOut = 0;
-            int shootFramesOut = 0;
+            int roundBalance = 0;
+            int squareBalance = 0;
+            int curlyBalance = 0;
             ValidateResult result = new ValidateResult();
 
             result.Valid = true;
@@ -742,60 +735,60 @@ namespace Numerix
             {
                 if (formula[i] == '(')
                 {
-                    shootBackOut--;
+                    roundBalance--;
                 }
                 else if (formula[i] == ')')
                 {
-                    shootBackOut++;
+                    roundBalance++;
                 }
 
                 if (formula[i] == '[')
                 {
-                    shootSquareOut--;
+                    squareBalance--;
                 }
                 else if (formula[i] == ']')
                 {
-                    shootSquareOut++;
+                    squareBalance++;
                 }
                 if (formula[i] == '{')
                 {
-                    shootFramesOut--;
+                    curlyBalance--;
                 }
                 else if (formula[i] == '}')
                 {
-                    shootFramesOut++;
+                    curlyBalance++;
                 }
             }
 
-            if (shootBackOut > 0)
+            if (roundBalance > 0)
             {
                 result.Messages.Add("too many )");
             }
-            else if (shootBackOut < 0)
+            else if (roundBalance < 0)
             {
                 result.Messages.Add("too many (");
             }
 
-            if (shootSquareOut > 0)
+            if (squareBalance > 0)
             {
                 result.Messages.Add("too many ]");
             }
-            else if (shootSquareOut < 0)
+            else if (squareBalance < 0)
             {
 
                 result.Messages.Add("too many [");
             }
-            if (shootFramesOut > 0)
+            if (curlyBalance > 0)
             {
                 result.Messages.Add("too many }");
             }
-            else if (shootFramesOut < 0)
+            else if (curlyBalance < 0)
             {
                 result.Messages.Add("too many {");
             }
 
             
-            if (shootBackOut != 0 || shootSquareOut != 0 || shootFramesOut != 0)
+            if (roundBalance != 0 || squareBalance != 0 || curlyBalance != 0)
             {
                 
                 result.Valid = false;

@@ -28,7 +28,7 @@ namespace Numerix.TreeStructure
         /// </summary>
         public override object Eval(Context ctx)
         {
-            object[] args = EvaldChild(ctx);
+            object[] args = EvalChildren(ctx);
             string functionName = GetFunctionName(args);
             AFunction function = ctx.GetFunction(functionName);
             return function.Eval(args);
@@ -36,7 +36,7 @@ namespace Numerix.TreeStructure
 
         #region private methods
 
-        private object[] EvaldChild(Context ctx)
+        private object[] EvalChildren(Context ctx)
         {
             object[] args = new object[Childs.Count];
             for (int i = 0; i < args.Length; i++)

@@ -53,37 +53,36 @@ namespace Numerix.TreeStructure
         #endregion
         private bool CanParse(string var, Context ctx, out string realVar)
         {
-            realVar = "";
-             string varValues = "";
+            string varValue = "";
             realVar = var;
             if (ctx.GetVar(realVar) is string)
-                varValues = ctx.GetVar(realVar).ToString();
+                varValue = ctx.GetVar(realVar).ToString();
             else
                 return false;
             var seen = new HashSet<string> { var.ToLower() };
             while (true)
             {
                 // Follows a name chain, so a = "b" and b = "c+1" resolves realVar to "b" and
-                // varValues to "c+1". A cycle of names is an error.
-                if (!ctx.VarExist(varValues))
+                // varValue to "c+1". A cycle of names is an error.
+                if (!ctx.VarExist(varValue))
                     break;
-                if (!seen.Add(varValues.ToLower()))
+                if (!seen.Add(varValue.ToLower()))
                     throw new VariableException("Variables name each other in a cycle: " + var);
 
-                realVar = varValues;
-                varValues = ctx.GetVar(varValues).ToString();
+                realVar = varValue;
+                varValue = ctx.GetVar(varValue).ToString();
             }
 
             // Text counts as a formula if it holds a matched pair of some bracket kind or any
             // single character that is a known function.
-            if ((varValues.Contains('(') && varValues.Contains(')'))
-                || (varValues.Contains('[') && varValues.Contains(']'))
-                || (varValues.Contains('{') && varValues.Contains('}')))
+            if ((varValue.Contains('(') && varValue.Contains(')'))
+                || (varValue.Contains('[') && varValue.Contains(']'))
+                || (varValue.Contains('{') && varValue.Contains('}')))
                 return true;
 
-            for (int i = 0; i < varValues.Length; i++)
+            for (int i = 0; i < varValue.Length; i++)
             {
-                if (ctx.FuncExist(varValues[i].ToString()))
+                if (ctx.FuncExist(varValue[i].ToString()))
                     return true;
             }
 

@@ -40,7 +40,7 @@ namespace Numerix.Operations.Function
             }
 
             // An empty array gives 0/0, which is NaN.
-            return (double)(sum / args0.Length);
+            return sum / args0.Length;
         }
     }
 }
