@@ -6,9 +6,9 @@ namespace OnlineControl
 	public partial class RepeatSetingsForm : Form
 	{
 		private const int MIN_VALUE = 1;
-		private const int MAX_VAUE = Int32.MaxValue;
+		private const int MAX_VALUE = Int32.MaxValue;
 
-		public float Seconds { get; private set; }
+		public float Milliseconds { get; private set; }
 		public bool Use { get; private set; }
 		public string ButtonText { get; set; }
 
@@ -24,7 +24,7 @@ namespace OnlineControl
 
 			ControlBox = false;
 			groupBoxSettings.Enabled = false;
-			numUpDownTime.Maximum = MAX_VAUE; 
+			numUpDownTime.Maximum = MAX_VALUE; 
 			// Value is assigned first, which raises it from 0 to 1 before Minimum becomes 1.
 			numUpDownTime.Minimum = numUpDownTime.Value = MIN_VALUE; 
 		}
@@ -51,18 +51,18 @@ namespace OnlineControl
 			{
 				groupBoxSettings.Enabled = false;
 				Use = false;
-				Seconds = MIN_VALUE; 
+				Milliseconds = MIN_VALUE; 
 			}
 		}
 
 		private void buttonOK_Click(object sender, EventArgs e)
 		{
-			// The group box is enabled only while the box is checked, so Seconds is taken only
+			// The group box is enabled only while the box is checked, so Milliseconds is taken only
 			// then. Setting DialogResult ends ShowDialog and enables the owner again, which Hide
 			// does not do on Mono. Hiding is raised in either case.
 			if (groupBoxSettings.Enabled)
 			{
-				Seconds = (float)numUpDownTime.Value;
+				Milliseconds = (float)numUpDownTime.Value;
 			}
 			else
 			{

@@ -85,7 +85,7 @@ namespace OnlineControl.Controls
             {
                 SetTimerTo();
 
-                Setbtn.Visible = true; ;
+                Setbtn.Visible = true;
                 Setbtn.Name = _extension.GetName(functionNode) + "Set";
                 Setbtn.Text = "...";
                 // The Tag carries the function name that the settings form shows as its button
@@ -141,7 +141,7 @@ namespace OnlineControl.Controls
                 StartProgress();
 
                 // CALL ASINC FUNC
-                object[] values = await UseCommadAsync();
+                object[] values = await UseCommandAsync();
 
                 // Single reads pass false to InvokeCheckValues and vector reads pass true. Single
                 // reads leave the failure count untouched.
@@ -167,9 +167,9 @@ namespace OnlineControl.Controls
                 StopProgress();
             }
         }
-        private Task<object[]> UseCommadAsync()
+        private Task<object[]> UseCommandAsync()
         {
-            return Task.Factory.StartNew<object[]>(() => (object[])
+            return Task.Factory.StartNew<object[]>(() =>
                 Command.SPC(_fio, command, null, Progress));
         }
 
@@ -184,7 +184,7 @@ namespace OnlineControl.Controls
                 StartProgress();
 
                 // CALL ASINC FUNC
-                object[] values = await UseCommadAsync();
+                object[] values = await UseCommandAsync();
 
                 if (values != null)
                 {
@@ -236,7 +236,7 @@ namespace OnlineControl.Controls
                 _valueTimer.Stop();
                 StartProgress();
 
-                object[] values = await UseCommadAsync();
+                object[] values = await UseCommandAsync();
 
                 // values[0] carries either an Error or the status. values[1] is the value that
                 // gets checked, and the whole array goes to the view.
@@ -315,7 +315,7 @@ namespace OnlineControl.Controls
                 // Stop and Start restart the count, so the new interval applies from now.
                 // Timer.Interval throws for values below 1.
                 _valueTimer.Stop();
-                _valueTimer.Interval = Convert.ToInt32(_settingForm.Seconds);
+                _valueTimer.Interval = Convert.ToInt32(_settingForm.Milliseconds);
                 _valueTimer.Start();
             }
             else

@@ -34,7 +34,7 @@ namespace OnlineControl.XmlParsing
             // Name, caption and orientation attributes are required. A missing one throws
             // NullReferenceException.
             Name = xml.Attribute(Syntax.name).Value;
-            Caption = xml.Attribute(Syntax.capton).Value;
+            Caption = xml.Attribute(Syntax.caption).Value;
             Orientation = xml.Attribute(Syntax.orientation).Value;
 
             //checkbox

@@ -31,7 +31,7 @@ namespace OnlineControl.XmlParsing
         public void Parse(XElement xml)
         {
             Name = xml.Attribute(Syntax.name).Value;
-            Caption = xml.Attribute(Syntax.capton).Value;
+            Caption = xml.Attribute(Syntax.caption).Value;
 
             // The X axis also carries the constants and command for the data.
             AxisX = new AxisXXml(xml.Element(Syntax.axisx));

@@ -7,11 +7,7 @@ namespace OnlineControl.XmlParsing
     public class Syntax
     {
         public const string tabPage = "tabpage";
-        /// <summary>
-        /// The spelling of this constant name is used by other files, so renaming it means updating
-        /// them too.
-        /// </summary>
-        public const string capton = "caption";
+        public const string caption = "caption";
         public const string online = "online";
         public const string width = "width";
         public const string height = "height";
