@@ -8,7 +8,7 @@ using System.Data;
 using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
-using CO = DeviceLib.Unit.XmlExtension;
+using DeviceLib.Unit;
 
 namespace OnlineControl
 {
@@ -35,7 +35,7 @@ namespace OnlineControl
 		/// tab strip at the bottom; otherwise its controls go straight onto the page. Returns this
 		/// so the call can be chained.
 		/// </summary>
-		public OnlineView Build(CO extension, char separator)
+		public OnlineView Build(XmlExtension extension, char separator)
 		{
 			Size = new System.Drawing.Size(extension.controlWidth, extension.controlHeight);
 			Dock = DockStyle.Fill;
@@ -79,7 +79,7 @@ namespace OnlineControl
 			return this;
 		}
 
-		private void AddControls(System.Xml.XmlNode tabPageNode, CO extension, ref TabPage MainTabPage, char separator)
+		private void AddControls(System.Xml.XmlNode tabPageNode, XmlExtension extension, ref TabPage MainTabPage, char separator)
 		{
 			foreach (System.Xml.XmlNode item in tabPageNode.ChildNodes)
 			{
@@ -134,17 +134,17 @@ namespace OnlineControl
 
 					foreach (System.Xml.XmlNode childTabPage in item.ChildNodes)
 					{
-						TabPage childTabPage1 = new MyTabPage();
-						childTabPage1.Name = extension.GetName(childTabPage);
-						childTabPage1.Text = extension.GetCaption(childTabPage);
+						TabPage chartTabPage = new MyTabPage();
+						chartTabPage.Name = extension.GetName(childTabPage);
+						chartTabPage.Text = extension.GetCaption(childTabPage);
 						// Each chart page needs at least two child nodes: the first gives the X
 						// title, the command (in its own first child) and the fallback constants,
 						// the second gives the Y title.
-						childTabPage1.Controls.Add(SetChart(extension.GetName(childTabPage), extension.GetCaption(childTabPage.ChildNodes[0]),
+						chartTabPage.Controls.Add(SetChart(extension.GetName(childTabPage), extension.GetCaption(childTabPage.ChildNodes[0]),
 							  extension.GetCaption(childTabPage.ChildNodes[1]),
 							  extension.GetCommand(childTabPage.ChildNodes[0].ChildNodes[0], 0),
 							  extension.GetConstants(childTabPage.ChildNodes[0]), separator));
-						childtabControl.TabPages.Add(childTabPage1);
+						childtabControl.TabPages.Add(chartTabPage);
 					}
 					MainTabPage.Controls.Add(childtabControl);
 				}

@@ -22,11 +22,11 @@ namespace OnlineControl.Controls
 
         private Timer dateTimeTimer;
 
-        private DateTime? PLCTime;
+        private DateTime? DeviceTime;
         private DateTime? PCTime;
 
         private Label lblPC;
-        private Label lblPLC;
+        private Label lblDevice;
         private int _numberOfException;
 
         public DateTimeUC(IOnlineView view, IO fio, XmlNode functionNode, DeviceLib.Unit.XmlExtension extension)
@@ -71,18 +71,18 @@ namespace OnlineControl.Controls
             {
                 try
                 {
-                    object[]values = (object[])Command.SPC(_fio, command, null, null);
+                    object[]values = Command.SPC(_fio, command, null, null);
                     _view.InvokeCheckValues(this, command, ValueID.dateTime, values, true);
                     ushort[] time = (ushort[])values[0];
                     // The device returns its clock as ushorts in the order year, month, day, hour,
                     // minute, second, the same order ButtonCommandClick writes.
-                    var cu = new DateTime(time[0], time[1], time[2], time[3], time[4], time[5]);
+                    var readTime = new DateTime(time[0], time[1], time[2], time[3], time[4], time[5]);
 
-                    UseDateTimeTimerTo(label, cu.ToString());
+                    UseDateTimeTimerTo(label, readTime.ToString());
                 }
                 catch (Exception exc)
                 {
-                    // On failure PLCTime stays null, so the device line is never drawn. The
+                    // On failure DeviceTime stays null, so the device line is never drawn. The
                     // failure counts toward the limit in CheckExceptions.
                     MessageBox.Show("Can't set time" + exc.Message, "Error");
                     _numberOfException++;
@@ -95,16 +95,16 @@ namespace OnlineControl.Controls
             groupBoxTime.Controls.Add(label);
         }
 
-        public void UseDateTimeTimerTo(Label label, string PLCtime)
+        public void UseDateTimeTimerTo(Label label, string deviceTime)
         {
             label.AutoSize = true;
          
             // An empty string marks the PC label. A device time is stored as text and parsed back
             // with the current culture.
-            if (PLCtime!=string.Empty)
+            if (deviceTime!=string.Empty)
             {
-                PLCTime = DateTime.Parse(PLCtime);
-                lblPLC = label;
+                DeviceTime = DateTime.Parse(deviceTime);
+                lblDevice = label;
                 label.Tag = "0";
             }
             else { PCTime = DateTime.Now;
@@ -142,10 +142,10 @@ namespace OnlineControl.Controls
                     PCTime=  PCTime.Value.AddSeconds(1);
                     lblPC.Text = "PC time:" +PCTime.Value.ToString("HH:mm:ss")+ Environment.NewLine + PCTime.Value.ToString("MM.d.yyyy");
                 }
-                if (PLCTime.HasValue)
+                if (DeviceTime.HasValue)
                 {
-                    PLCTime = PLCTime.Value.AddSeconds(1);
-                    lblPLC.Text = "Device time:" + PLCTime.Value.ToString("HH:mm:ss") + Environment.NewLine + PLCTime.Value.ToString("MM.d.yyyy");
+                    DeviceTime = DeviceTime.Value.AddSeconds(1);
+                    lblDevice.Text = "Device time:" + DeviceTime.Value.ToString("HH:mm:ss") + Environment.NewLine + DeviceTime.Value.ToString("MM.d.yyyy");
                 }
             }
             catch (Exception exc)
@@ -172,14 +172,14 @@ namespace OnlineControl.Controls
                 Command.SPC(_fio, setCommand, new object[] { values }, null);
                 // The device is read back after the write, and both clocks restart from that
                 // reading so they show the same time.
-                var vals = (object[])Command.SPC(_fio, getCommand, null, null);
+                var vals = Command.SPC(_fio, getCommand, null, null);
 
                 _view.InvokeCheckValues(this, getCommand, ValueID.dateTime, vals, true);
                 ushort[] time = (ushort[])vals[0];
-                var cu = new DateTime(time[0], time[1], time[2], time[3], time[4], time[5]);
+                var readTime = new DateTime(time[0], time[1], time[2], time[3], time[4], time[5]);
 
-                PLCTime = cu;
-                PCTime = cu;
+                DeviceTime = readTime;
+                PCTime = readTime;
                 MessageBox.Show("Time set");
                 // Only a successful sync resets the failure count.
                 _numberOfException = 0;
@@ -199,7 +199,7 @@ namespace OnlineControl.Controls
         {
             if (_numberOfException>2)
             {
-                PLCTime = null;
+                DeviceTime = null;
                 return false;
             }
             return true;

@@ -93,7 +93,7 @@ namespace OnlineControl.Controls.FormControls {
     public object ConvertToDataType() {
       object data = null;
 
-      switch ((ValueID)Convert.ToInt16(DataType)) {
+      switch ((ValueID)DataType) {
         case ValueID.UINT16:
           // Value is non-negative only if Minimum is, otherwise ToUInt16 throws.
           data = Convert.ToUInt16(Value);
@@ -109,13 +109,13 @@ namespace OnlineControl.Controls.FormControls {
     private void GetValue() {
       try {
         object[] data = Command.SPC(_fio, GetCommand);
-        var type = (ValueID)Convert.ToInt16(DataType);
+        var type = (ValueID)DataType;
 
         // Lets the view check the reply's type before it is assigned to Value.
         _view.InvokeCheckValues(this, GetCommand, type, data, false);
         switch (type) {
           case ValueID.UINT16:
-            Value = (int)Convert.ToUInt16(data[0]);
+            Value = Convert.ToUInt16(data[0]);
             break;
           case ValueID.UINT32:
             Value = Convert.ToInt32(data[0]);
@@ -132,9 +132,9 @@ namespace OnlineControl.Controls.FormControls {
     /// other types leave Value unchanged.
     /// </summary>
     public void GetValue(object value) {
-      switch ((ValueID)Convert.ToInt16(DataType)) {
+      switch ((ValueID)DataType) {
         case ValueID.UINT16:
-          Value = (int)Convert.ToUInt16(value);
+          Value = Convert.ToUInt16(value);
           break;
         case ValueID.UINT32:
           Value = Convert.ToInt32(value);

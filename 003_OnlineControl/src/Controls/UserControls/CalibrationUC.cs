@@ -287,7 +287,7 @@ namespace OnlineControl.Controls.UserControls
     /// </summary>
     private Object[] GetArrayFromDGV()
     {
-      List<Object> temp = new List<Object>();
+      List<Object> values = new List<Object>();
 
       for (int i = 0; i < Constview.Columns.Count; i++)
       {
@@ -296,25 +296,24 @@ namespace OnlineControl.Controls.UserControls
         switch (valID)
         {
           case ValueID.Uint:
-            temp.Add(Convert.ToUInt32(Constview.Rows[0].Cells[i].Value));
+            values.Add(Convert.ToUInt32(Constview.Rows[0].Cells[i].Value));
             break;
           case ValueID.Double:
-            temp.Add(Convert.ToDouble(Constview.Rows[0].Cells[i].Value));
+            values.Add(Convert.ToDouble(Constview.Rows[0].Cells[i].Value));
             break;
           case ValueID.Float:
-            temp.Add(Convert.ToSingle(Constview.Rows[0].Cells[i].Value));
+            values.Add(Convert.ToSingle(Constview.Rows[0].Cells[i].Value));
             break;
           case ValueID.Ushort:
-            temp.Add(Convert.ToUInt16(Constview.Rows[0].Cells[i].Value));
+            values.Add(Convert.ToUInt16(Constview.Rows[0].Cells[i].Value));
             break;
           case ValueID.Str:
-            string str = Constview.Rows[0].Cells[i].Value.ToString();
-            temp.Add(str);
+            values.Add(Constview.Rows[0].Cells[i].Value.ToString());
             break;
         }
 
       }
-      return temp.ToArray();
+      return values.ToArray();
     }
 
     /// <summary>
@@ -324,24 +323,24 @@ namespace OnlineControl.Controls.UserControls
     {
       // The grid reuses its editing TextBox, so the filter is detached first to keep at most one.
       // Raw and Str cells return here with no filter.
-      e.Control.KeyPress -= new KeyPressEventHandler(collumn_KeyPress);
+      e.Control.KeyPress -= new KeyPressEventHandler(column_KeyPress);
       if ((ValueID)Constview.CurrentCell.Tag == ValueID.Raw || (ValueID)Constview.CurrentCell.Tag == ValueID.Str)
         return;
 
-      Constview.KeyPress -= new KeyPressEventHandler(collumn_KeyPress);
-      Constview.KeyPress += new KeyPressEventHandler(collumn_KeyPress);
+      Constview.KeyPress -= new KeyPressEventHandler(column_KeyPress);
+      Constview.KeyPress += new KeyPressEventHandler(column_KeyPress);
 
       if (e.Control is TextBox)
       {
         TextBox tb = e.Control as TextBox;
-        tb.KeyPress += new KeyPressEventHandler(collumn_KeyPress);
+        tb.KeyPress += new KeyPressEventHandler(column_KeyPress);
       }
     }
 
     /// <summary>
     /// Allow to input only many signs
     /// </summary>
-    private void collumn_KeyPress(object sender, KeyPressEventArgs e)
+    private void column_KeyPress(object sender, KeyPressEventArgs e)
     {
       // This lets through control keys, digits and the characters of numbers like "-1,5E+3".
       // Lowercase 'e' is blocked. Passing keys does not make a valid number ("1-2" passes), so

@@ -141,7 +141,7 @@ namespace OnlineControl.Controls.UserControls
         object[] temp = _fio.SPC(BoxCommand(true, c));
         _view.InvokeCheckValues(this, BoxCommand(true, c), ValueID.Str, temp, false);
         // Only a value of 1 counts as checked, and any other value clears the box.
-        if (Convert.ToByte(temp[0]).Equals(Convert.ToByte(1)))
+        if (Convert.ToByte(temp[0]) == 1)
         {
           c.Checked = true;
         }

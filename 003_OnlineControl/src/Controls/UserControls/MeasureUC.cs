@@ -150,8 +150,6 @@ namespace OnlineControl.Controls.UserControls
             listView.Columns.Add("SColor", 30, HorizontalAlignment.Left);
             listView.Columns.Add("SValue", 130, HorizontalAlignment.Left);
             listView.ItemCheck += listView_ItemCheck;
-            this.listView.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F);
-            this.listView.FullRowSelect = true;
             this.listView.HeaderStyle = ColumnHeaderStyle.None;
             this.listView.TabIndex = 2;
             this.listView.UseCompatibleStateImageBehavior = false;
@@ -331,7 +329,7 @@ namespace OnlineControl.Controls.UserControls
                 // Colours use the absolute index in AllSeries, not the position on screen, so a
                 // series keeps the same colour while older ones scroll out of view.
                 ApplyPaletteColors(i);
-                AddListViewItem(AllSeries[i].Color, AllSeries[i].Name.ToString(CultureInfo.CurrentCulture.DateTimeFormat));
+                AddListViewItem(AllSeries[i].Color, AllSeries[i].Name);
             }
         }
         /// <summary>
@@ -341,15 +339,15 @@ namespace OnlineControl.Controls.UserControls
         /// <param name="spec">Series name</param>
         private void AddListViewItem(Color col, string spec)
         {
-            var color = new ListViewItem { Checked = true, BackColor = col, Text = "" };
-            var temperature = new ListViewItem.ListViewSubItem
+            var item = new ListViewItem { Checked = true, BackColor = col, Text = "" };
+            var nameItem = new ListViewItem.ListViewSubItem
             {
                 BackColor = Color.White,
                 Text = spec
             };
-            color.SubItems.Add(temperature);
-            color.UseItemStyleForSubItems = false;
-            listView.Items.Add(color);
+            item.SubItems.Add(nameItem);
+            item.UseItemStyleForSubItems = false;
+            listView.Items.Add(item);
         }
         /// <summary>
         /// Adds new series to chart and sets color for each series.
@@ -505,7 +503,7 @@ namespace OnlineControl.Controls.UserControls
                 sw.Write(chart.ChartAreas[0].AxisX.Title + ListSeparator);
                 for (var i = 0; i < AllSeries.Count; i++)
                 {
-                    sw.Write(AllSeries[i].Name.ToString(CultureInfo.CurrentCulture.DateTimeFormat) +
+                    sw.Write(AllSeries[i].Name +
                              ListSeparator);
                 }
                 sw.Write(sw.NewLine);
@@ -575,9 +573,9 @@ namespace OnlineControl.Controls.UserControls
             {
                 sw.Write(Name + ListSeparator);
                 // The store series name is empty here, as it is created with new Series().
-                sw.WriteLine(AllSeries[0].Name.ToString(CultureInfo.CurrentCulture.DateTimeFormat) + ListSeparator);
+                sw.WriteLine(AllSeries[0].Name + ListSeparator);
                 sw.Write(chart.ChartAreas[0].AxisX.Title + ListSeparator +
-                         chart.ChartAreas[0].AxisY.Title.ToString(CultureInfo.CurrentCulture.NumberFormat) + ListSeparator +
+                         chart.ChartAreas[0].AxisY.Title + ListSeparator +
                          @"Integration time" + ListSeparator);
                 sw.Write(sw.NewLine);
                 for (var i = 0; i < AllSeries[0].Points.Count; i++)
@@ -675,13 +673,12 @@ namespace OnlineControl.Controls.UserControls
         /// <param name="e"></param>
         private void listView_ItemCheck(object sender, ItemCheckEventArgs e)
         {
-            var temperature = e.Index;
             // NewValue is used because Checked still holds the old state while ItemCheck is
             // raised.
-            var conc = e.NewValue == CheckState.Checked;
+            var visible = e.NewValue == CheckState.Checked;
             // e.Index is both the list row and the chart series position, as both are filled in
             // the same order.
-            chart.Series[temperature].Enabled = conc;
+            chart.Series[e.Index].Enabled = visible;
         }
 
         /// <summary>
@@ -768,10 +765,10 @@ namespace OnlineControl.Controls.UserControls
                 }
                 catch { }
 
-                var point1 = chartArea.CursorX.Position;
-                var point2 = chartArea.CursorY.Position;
+                var x = chartArea.CursorX.Position;
+                var y = chartArea.CursorY.Position;
                 lblPoint.Visible = true;
-                lblPoint.Text = @"X=" + point1.ToString(CultureInfo.CurrentCulture.NumberFormat) + Environment.NewLine + @"Y=" + point2.ToString(CultureInfo.CurrentCulture.NumberFormat);
+                lblPoint.Text = @"X=" + x.ToString(CultureInfo.CurrentCulture.NumberFormat) + Environment.NewLine + @"Y=" + y.ToString(CultureInfo.CurrentCulture.NumberFormat);
             }
         }
         /// <summary>

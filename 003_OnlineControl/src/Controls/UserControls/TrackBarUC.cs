@@ -75,10 +75,9 @@ namespace OnlineControl.Controls.UserControls {
 			btn.Size = new Size(this.Width, 25);
 			btn.Text = _extension.GetCaption(buttonNode);
 			btn.Name = _extension.GetName(buttonNode);
-			XmlNode buttonXmlNode = _extension.GetButton(trackBarNode);
 			// Tag holds "read;write" commands. ButtonCommand takes index 0 for reading and index 1
 			// for writing.
-			btn.Tag = _extension.GetCommand(buttonXmlNode, 0) + ";" + _extension.GetCommand(buttonXmlNode, 1);
+			btn.Tag = _extension.GetCommand(buttonNode, 0) + ";" + _extension.GetCommand(buttonNode, 1);
 			btn.Click += new EventHandler(ButtonCommandClick);
 			this.Controls.Add(btn);
 			// Loads the device values right away, and again on every rebuild.
@@ -115,7 +114,7 @@ namespace OnlineControl.Controls.UserControls {
 		}
 		void GetValues(Button btn) {
 			try {
-				object[] obj = Command.SPC(_fio, ButtonCommand(true, btn), (object[])null, (Command.Progress)null);
+				object[] obj = Command.SPC(_fio, ButtonCommand(true, btn), null, null);
 				int i = 0;
 				// Values are matched to sliders by position. Sliders beyond the returned count
 				// keep their current value.
