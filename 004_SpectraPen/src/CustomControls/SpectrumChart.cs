@@ -17,7 +17,7 @@ namespace SpectraPen.CustomControls
         /// Twenty fixed colours; series colours wrap with the index modulo 20, so index 21 gets
         /// Blue again.
         /// </summary>
-        public readonly Color[] MyPallete = new Color[20]
+        public readonly Color[] MyPalette = new Color[20]
     {
       Color.Red,
       Color.Blue,
@@ -59,8 +59,7 @@ namespace SpectraPen.CustomControls
         /// </summary>
         public void AddSeries(Series series, int index)
         {
-            int num = index % this.MyPallete.Length;
-            series.Color = this.MyPallete[num];
+            series.Color = this.MyPalette[index % this.MyPalette.Length];
             this.Series.Add(series);
         }
 
@@ -120,14 +119,14 @@ namespace SpectraPen.CustomControls
         /// </summary>
         public double GetMinValue(int seriesIndex)
         {
-            double num1 = double.MaxValue;
+            double min = double.MaxValue;
             for (int index = 0; index < this.Series[seriesIndex].Points.Count; ++index)
             {
-                double num2 = this.Series[seriesIndex].Points[index].YValues.Min<double>();
-                if (num1 > num2)
-                    num1 = num2;
+                double value = this.Series[seriesIndex].Points[index].YValues.Min<double>();
+                if (min > value)
+                    min = value;
             }
-            return num1;
+            return min;
         }
 
         /// <summary>
@@ -135,14 +134,14 @@ namespace SpectraPen.CustomControls
         /// </summary>
         public double GetMaxValue(int seriesIndex)
         {
-            double num1 = double.MinValue;
+            double max = double.MinValue;
             for (int index = 0; index < this.Series[seriesIndex].Points.Count; ++index)
             {
-                double num2 = this.Series[seriesIndex].Points[index].YValues.Max<double>();
-                if (num1 < num2)
-                    num1 = num2;
+                double value = this.Series[seriesIndex].Points[index].YValues.Max<double>();
+                if (max < value)
+                    max = value;
             }
-            return num1;
+            return max;
         }
 
         /// <summary>
@@ -151,17 +150,17 @@ namespace SpectraPen.CustomControls
         /// </summary>
         public int GetSeriesIndex(SpectrumData spec)
         {
-            int index1 = -1;
-            for (int index2 = 0; index2 < this.Series.Count; ++index2)
+            int seriesIndex = -1;
+            for (int index = 0; index < this.Series.Count; ++index)
             {
-                SpectrumSeries series = (SpectrumSeries)this.Series[index2];
+                SpectrumSeries series = (SpectrumSeries)this.Series[index];
                 if (series.Spectrum == spec)
                 {
-                    index1 = index2;
+                    seriesIndex = index;
                     break;
                 }
             }
-            return index1;
+            return seriesIndex;
         }
 
         /// <summary>
@@ -189,7 +188,7 @@ namespace SpectraPen.CustomControls
         private void InitPalette()
         {
             this.Palette = ChartColorPalette.None;
-            this.PaletteCustomColors = this.MyPallete;
+            this.PaletteCustomColors = this.MyPalette;
         }
 
         private void SpectrumChart_AxisScrollBarClicked(object sender, ScrollBarEventArgs e)
@@ -205,8 +204,8 @@ namespace SpectraPen.CustomControls
             double newSelectionEnd = e.NewSelectionEnd;
             // Selections under one fiftieth of the visible range are treated as clicks; a view of
             // 0 to 1000 needs a drag of at least 20.
-            double num1 = (e.Axis.ScaleView.ViewMaximum - e.Axis.ScaleView.ViewMinimum) / 50.0;
-            if (Math.Abs(newSelectionEnd - newSelectionStart) < num1)
+            double minSelection = (e.Axis.ScaleView.ViewMaximum - e.Axis.ScaleView.ViewMinimum) / 50.0;
+            if (Math.Abs(newSelectionEnd - newSelectionStart) < minSelection)
             {
                 e.ChartArea.CursorX.SetSelectionPosition(0.0, 0.0);
                 e.ChartArea.CursorY.SetSelectionPosition(0.0, 0.0);
@@ -236,11 +235,11 @@ namespace SpectraPen.CustomControls
         private void SpectrumChart_MouseClick(object sender, MouseEventArgs e)
         {
             // Mouse clicks carry no wheel delta, and the argument is not used.
-            this.SetScroling(e.Delta);
+            this.SetScrolling(e.Delta);
             this.ShowCursorPosition(e);
         }
 
-        private void SetScroling(int delta)
+        private void SetScrolling(int delta)
         {
             // Built-in zoom is off; zooming happens only through the selection handler.
             this.ChartAreas["ChartArea1"].AxisX.ScaleView.Zoomable = false;

@@ -33,14 +33,14 @@ namespace SpectraPen.CustomControls
             // only row of a grid can't be hidden there and stays.
             currencyManager.SuspendBinding();
             SpectrumDataTable dataSource = (SpectrumDataTable)DataSource;
-            DataRow row1 = dataSource.GetRowBySpectrum(spec);
-            int rowIndex = this.GetRowIndex(row1);
+            DataRow row = dataSource.GetRowBySpectrum(spec);
+            int rowIndex = this.GetRowIndex(row);
             if (rowIndex != -1 && (visible || this.Rows.Count > 1))
             {
                 if (!visible && currencyManager.Position == rowIndex)
                     currencyManager.Position = rowIndex == 0 ? 1 : 0;
                 this.Rows[rowIndex].Visible = visible;
-                this.cacheVisibility[row1] = visible;
+                this.cacheVisibility[row] = visible;
             }
             currencyManager.ResumeBinding();
         }
@@ -70,10 +70,10 @@ namespace SpectraPen.CustomControls
 
         private int GetRowIndex(DataRow row)
         {
-            foreach (DataGridViewRow row1 in this.Rows)
+            foreach (DataGridViewRow gridRow in this.Rows)
             {
-                if (row == ((DataRowView)row1.DataBoundItem).Row)
-                    return this.Rows.IndexOf(row1);
+                if (row == ((DataRowView)gridRow.DataBoundItem).Row)
+                    return this.Rows.IndexOf(gridRow);
             }
             return -1;
         }

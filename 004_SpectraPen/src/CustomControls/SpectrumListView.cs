@@ -35,17 +35,17 @@ namespace SpectraPen.CustomControls
 
         public int GetItemIndex(SpectrumData spec)
         {
-            int num = -1;
+            int itemIndex = -1;
             for (int index = 0; index < this.Items.Count; ++index)
             {
                 // The direct cast throws if an item's Tag is not a SpectrumData.
                 if ((SpectrumData)this.Items[index].Tag == spec)
                 {
-                    num = index;
+                    itemIndex = index;
                     break;
                 }
             }
-            return num;
+            return itemIndex;
         }
 
         public void CreateItem(Color col, string text, SpectrumData spec, int spectrumIndex)
@@ -54,22 +54,22 @@ namespace SpectraPen.CustomControls
             // New items start checked, matching a visible spectrum.
             listViewItem.Checked = true;
             listViewItem.BackColor = col;
-            listViewItem.Tag = (object)spec;
-            string text1 = string.Empty;
+            listViewItem.Tag = spec;
+            string description = string.Empty;
             // An empty or null description falls back to the measurement time in the current
             // culture.
             if (!string.IsNullOrEmpty(text))
-                text1 = text;
+                description = text;
             else
-                text1 = spec.Owner.GetMeasurementByItem(spec).Time.ToString((IFormatProvider)System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat);
+                description = spec.Owner.GetMeasurementByItem(spec).Time.ToString(System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat);
             // Sub-items keep their own style, so the back colour stays only on the first column.
             listViewItem.UseItemStyleForSubItems = false;
-            ListViewItem.ListViewSubItem listViewSubItem = new ListViewItem.ListViewSubItem(listViewItem, text1)
+            ListViewItem.ListViewSubItem listViewSubItem = new ListViewItem.ListViewSubItem(listViewItem, description)
             {
                 Name = "textItem"
             };
             listViewItem.SubItems.Add(spectrumIndex.ToString());
-            listViewItem.SubItems.Add((ListViewItem.ListViewSubItem)listViewSubItem);
+            listViewItem.SubItems.Add(listViewSubItem);
             this.Items.Add(listViewItem);
         }
 
@@ -84,12 +84,12 @@ namespace SpectraPen.CustomControls
 
         public ListViewItem GetItem(SpectrumData spec)
         {
-            ListViewItem listViewItem = (ListViewItem)null;
-            foreach (ListViewItem listViewItem1 in Items)
+            ListViewItem listViewItem = null;
+            foreach (ListViewItem item in Items)
             {
-                if (spec == (SpectrumData)listViewItem1.Tag)
+                if (spec == (SpectrumData)item.Tag)
                 {
-                    listViewItem = listViewItem1;
+                    listViewItem = item;
                     break;
                 }
             }
