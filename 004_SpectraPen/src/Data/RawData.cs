@@ -1,4 +1,3 @@
-using json;
 using log4net;
 using DeviceLib;
 using DeviceLib.Unit.GPS;
@@ -157,7 +156,7 @@ namespace SpectraPen.Data
             // spectra.
             int[] wave = new int[256];
             for (int i = 0; i < 256; i++) wave[i] = (int)Math.Round(Wavelength(i));
-            outJson += "\"wavelength\":" + JSON.Serialize(wave) + ",";
+            outJson += "\"wavelength\":" + Newtonsoft.Json.JsonConvert.SerializeObject(wave) + ",";
 
             outJson += "\"spectrum\":[";
             

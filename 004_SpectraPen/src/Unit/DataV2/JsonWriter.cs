@@ -18,7 +18,7 @@ namespace SpectraPen.Unit.DataV2
             for (int i = 0; i < 256; i++)
                 wl[i] = (int)System.Math.Round(rawData.Wavelength(i));
 
-            sb.Append(@"""wavelength"":" + json.JSON.Serialize(wl) + ",");
+            sb.Append(@"""wavelength"":" + Newtonsoft.Json.JsonConvert.SerializeObject(wl) + ",");
 
             sb.Append(@"""spectrum"":" + "[");
 
