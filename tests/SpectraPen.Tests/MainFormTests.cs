@@ -356,7 +356,7 @@ namespace Tests
                     return DialogResult.OK;
                 };
                 ui.Answer = export(false, false, file);
-                Call("toolStripMenuItem6_Click", form, EventArgs.Empty);
+                Call("menuExport_Click", form, EventArgs.Empty);
                 Assert.True(Ui.Pump(() =>
                 {
                     try { return File.ReadAllText(file).Contains("End of Absorbance"); }
@@ -369,7 +369,7 @@ namespace Tests
 
                 var folder = Directory.CreateDirectory(TempFile("")).FullName;
                 ui.Answer = export(false, true, folder);
-                Call("toolStripMenuItem6_Click", form, EventArgs.Empty);
+                Call("menuExport_Click", form, EventArgs.Empty);
                 Assert.True(Ui.Pump(() => Directory.GetFiles(folder).Length == 7));
                 Assert.True(File.Exists(Path.Combine(folder, "ComputedTransmittance.CSV")));
                 var interpolated = File.ReadAllLines(Path.Combine(folder, "Scope.CSV"));
@@ -378,7 +378,7 @@ namespace Tests
 
                 var workbook = TempFile(".xlsx");
                 ui.Answer = export(true, false, workbook);
-                Call("toolStripMenuItem6_Click", form, EventArgs.Empty);
+                Call("menuExport_Click", form, EventArgs.Empty);
                 Assert.True(Ui.Pump(() => File.Exists(workbook) && new FileInfo(workbook).Length > 0));
                 Ui.Pump(() => false, 500);
                 using (var excel = new OfficeOpenXml.ExcelPackage(new FileInfo(workbook)))

@@ -123,7 +123,7 @@ namespace SpectraPen.Form
             this.menuExport.Name = "menuExport";
             this.menuExport.Size = new System.Drawing.Size(139, 22);
             this.menuExport.Text = "Export";
-            this.menuExport.Click += new System.EventHandler(this.toolStripMenuItem6_Click);
+            this.menuExport.Click += new System.EventHandler(this.menuExport_Click);
             // 
             // MenuItemExportJSON
             // 
@@ -341,7 +341,7 @@ namespace SpectraPen.Form
             this.buttonOpen.TabIndex = 4;
             this.buttonOpen.Text = "Open";
             this.buttonOpen.UseVisualStyleBackColor = true;
-            this.buttonOpen.Click += new System.EventHandler(this.button2_Click);
+            this.buttonOpen.Click += new System.EventHandler(this.buttonOpen_Click);
             // 
             // buttonSave
             // 
@@ -351,7 +351,7 @@ namespace SpectraPen.Form
             this.buttonSave.TabIndex = 5;
             this.buttonSave.Text = "Save";
             this.buttonSave.UseVisualStyleBackColor = true;
-            this.buttonSave.Click += new System.EventHandler(this.button3_Click);
+            this.buttonSave.Click += new System.EventHandler(this.buttonSave_Click);
             // 
             // buttonExport
             // 
@@ -361,7 +361,7 @@ namespace SpectraPen.Form
             this.buttonExport.TabIndex = 6;
             this.buttonExport.Text = "Export";
             this.buttonExport.UseVisualStyleBackColor = true;
-            this.buttonExport.Click += new System.EventHandler(this.toolStripMenuItem6_Click);
+            this.buttonExport.Click += new System.EventHandler(this.menuExport_Click);
             // 
             // imageList1
             // 

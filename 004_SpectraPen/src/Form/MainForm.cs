@@ -13,7 +13,6 @@ using SpectraPen.Unit.Data;
 using System.Threading.Tasks;
 using System.Net.Security;
 using OnlineControl;
-using PerformOC= DeviceLib.Command;
 using Command= DeviceLib.Command;
 using DeviceLib.Unit;
 using SpectraPen.Unit.Data.ExportClasses;
@@ -29,9 +28,9 @@ namespace SpectraPen.Form
         /// One progress dialog per background worker (load, parse, send), each reused across runs
         /// rather than created per operation.
         /// </summary>
-        private ProgressDialog dialogL = new ProgressDialog();
-        private ProgressDialog dialogP = new ProgressDialog();
-        private ProgressDialog dialogS = new ProgressDialog();
+        private ProgressDialog dialogLoad = new ProgressDialog();
+        private ProgressDialog dialogParse = new ProgressDialog();
+        private ProgressDialog dialogSend = new ProgressDialog();
 
         /// <summary>
         /// Tabs from a device download keep this title until saved, and CheckSaveData treats this
@@ -166,10 +165,10 @@ namespace SpectraPen.Form
                     var view = new TabPage(MEASURE_DATA_TEXT);
                     var arg = new Arguments(raw, view);
                     // The dialog is reused, so the handler is removed before it is added again.
-                    dialogP.Canceled -= buttonCancel_Click;
-                    dialogP.Canceled += buttonCancel_Click;
-                    dialogP.ChangeLabel = "Reading data...";
-                    dialogP.Show();
+                    dialogParse.Canceled -= buttonCancel_Click;
+                    dialogParse.Canceled += buttonCancel_Click;
+                    dialogParse.ChangeLabel = "Reading data...";
+                    dialogParse.Show();
                     backgroundWorkerParse.RunWorkerAsync(arg);
                 }
                 catch (Exception exce)
@@ -372,12 +371,12 @@ namespace SpectraPen.Form
             SaveActualPage();
         }
 
-        private void button2_Click(object sender, EventArgs e)
+        private void buttonOpen_Click(object sender, EventArgs e)
         {
             LoadFromFile();
         }
 
-        private void button3_Click(object sender, EventArgs e)
+        private void buttonSave_Click(object sender, EventArgs e)
         {
             SaveActualPage();
         }
@@ -440,12 +439,12 @@ namespace SpectraPen.Form
             // loads.
             var msgArgument = new Arguments(new System.Windows.Forms.TabPage(filename), filename);
 
-            this.dialogL.Canceled -= buttonCancel_Click;
-            this.dialogL.Canceled += buttonCancel_Click;
-            this.dialogL.ChangeLabel = "Loading data...";
+            this.dialogLoad.Canceled -= buttonCancel_Click;
+            this.dialogLoad.Canceled += buttonCancel_Click;
+            this.dialogLoad.ChangeLabel = "Loading data...";
             try
             {
-                this.dialogL.Show();
+                this.dialogLoad.Show();
                 this.backgroundWorkerLoad.RunWorkerAsync(msgArgument);
             }
             catch (Exception fileLoadError)
@@ -593,7 +592,7 @@ namespace SpectraPen.Form
         /// before anything is written. The export runs on the thread pool, and its exceptions come
         /// back through await into the catch below.
         /// </summary>
-        private async void toolStripMenuItem6_Click(object sender, EventArgs e) // export
+        private async void menuExport_Click(object sender, EventArgs e)
         {
             var page = TabView.SelectedTab;
             if (page == null)
@@ -648,7 +647,7 @@ namespace SpectraPen.Form
             }
             catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show(ex.Message.ToString(), "Spectrapen", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                System.Windows.Forms.MessageBox.Show(ex.Message, "Spectrapen", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 log.Error(ex);
             }
         }
@@ -694,10 +693,10 @@ namespace SpectraPen.Form
                         continue;
                     try
                     {
-                        string[] files1 = System.IO.Directory.GetFiles(driveInfo.Name, "*.evr");
-                        if (files1.Length > 0)
+                        string[] evrFiles = System.IO.Directory.GetFiles(driveInfo.Name, "*.evr");
+                        if (evrFiles.Length > 0)
                         {
-                            gpxPath = files1[0];
+                            gpxPath = evrFiles[0];
                             break;
                         }
                         string gpsPath = driveInfo.Name + "gpslog.dat";
@@ -746,13 +745,13 @@ namespace SpectraPen.Form
                 return;
             }
 
-            // m counts measure and flash records together, and i is how many got coordinates, e.g.
-            // "Attached 7 from 10 records".
-            var m = control.Data.MeasureData.Count + control.Data.FlashList.Count;
-            var i = control.AddGPS(gpxPath);
+            // records counts measure and flash records together, and attached is how many got
+            // coordinates, e.g. "Attached 7 from 10 records".
+            var records = control.Data.MeasureData.Count + control.Data.FlashList.Count;
+            var attached = control.AddGPS(gpxPath);
 
-            System.Windows.Forms.MessageBox.Show($"Attached {i} from {m} records");
-            log.InfoFormat("Attached {0} from {1} records", i, m);
+            System.Windows.Forms.MessageBox.Show($"Attached {attached} from {records} records");
+            log.InfoFormat("Attached {0} from {1} records", attached, records);
         }
 
         //  Erase
@@ -825,7 +824,6 @@ namespace SpectraPen.Form
             if (openFileDialogJSON.ShowDialog() != DialogResult.OK)
                 return;
 
-            var filename = openFileDialogJSON.FileName;
             var path = openFileDialogJSON.InitialDirectory + openFileDialogJSON.FileName;
 
             var jsonString = string.Empty;
@@ -842,16 +840,16 @@ namespace SpectraPen.Form
             }
             catch (Exception ex)
             {
-                System.Windows.Forms.MessageBox.Show(ex.Message.ToString());
+                System.Windows.Forms.MessageBox.Show(ex.Message);
                 return;
             }
 
-            this.dialogS.Canceled -= buttonCancel_Click;
-            this.dialogS.Canceled += buttonCancel_Click;
-            this.dialogS.ChangeLabel = "Sending data...";
+            this.dialogSend.Canceled -= buttonCancel_Click;
+            this.dialogSend.Canceled += buttonCancel_Click;
+            this.dialogSend.ChangeLabel = "Sending data...";
             try
             {
-                this.dialogS.Show();
+                this.dialogSend.Show();
                 this.backgroundWorkerSend.RunWorkerAsync(jsonString);
             }
             catch (Exception error)
@@ -875,17 +873,17 @@ namespace SpectraPen.Form
                 return;
 
             string jsonData = view.Data.ToJSON();
-            this.dialogS.Canceled -= buttonCancel_Click;
-            this.dialogS.Canceled += buttonCancel_Click;
-            this.dialogS.ChangeLabel = "Sending data...";
+            this.dialogSend.Canceled -= buttonCancel_Click;
+            this.dialogSend.Canceled += buttonCancel_Click;
+            this.dialogSend.ChangeLabel = "Sending data...";
             try
             {
-                this.dialogS.Show();
+                this.dialogSend.Show();
                 this.backgroundWorkerSend.RunWorkerAsync(jsonData);
             }
             catch (Exception send)
             {
-                System.Windows.Forms.MessageBox.Show(send.Message.ToString(), "Spectrapen", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                System.Windows.Forms.MessageBox.Show(send.Message, "Spectrapen", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 log.Error(send);
             }
         }
@@ -915,11 +913,11 @@ namespace SpectraPen.Form
                 {
                     //Web request
                     HttpWebRequest request = (HttpWebRequest)WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["UploadAddress"]);
-                    ServicePointManager.ServerCertificateValidationCallback += new RemoteCertificateValidationCallback(AcceptAllCertifications);
-                    string jasonContent = "{\"userName\":" + enter.UserName + ",\"password\":" + enter.Password + ",\"companyName\":" + enter.Company + ",\"jsonData\":" + json + "}";
+                    ServicePointManager.ServerCertificateValidationCallback += new RemoteCertificateValidationCallback(AcceptValidCertificates);
+                    string jsonContent = "{\"userName\":" + enter.UserName + ",\"password\":" + enter.Password + ",\"companyName\":" + enter.Company + ",\"jsonData\":" + json + "}";
                     // The form value is URL-encoded, so no character of it can end the field.
                     string jsonRequest = "jsonQuery=";
-                    jsonRequest += WebUtility.UrlEncode(jasonContent);
+                    jsonRequest += WebUtility.UrlEncode(jsonContent);
                     byte[] sentData = System.Text.Encoding.UTF8.GetBytes(jsonRequest);
                     Check(worker, e);
 
@@ -928,7 +926,6 @@ namespace SpectraPen.Form
                     request.ContentType = "application/x-www-form-urlencoded; charset=UTF-8";
                     request.ContentLength = sentData.Length;
                     request.UserAgent = ".NET Framework WINE Client";
-                    request.UseDefaultCredentials = false;
                     Check(worker, e);
 
                     using (Stream stream = request.GetRequestStream())
@@ -950,19 +947,19 @@ namespace SpectraPen.Form
                 }
                 catch (UriFormatException uriFail)
                 {
-                    Invoke(new MethodInvoker(() => System.Windows.Forms.MessageBox.Show(uriFail.Message.ToString(), "Spectrapen", MessageBoxButtons.OK, MessageBoxIcon.Error)));
+                    Invoke(new MethodInvoker(() => System.Windows.Forms.MessageBox.Show(uriFail.Message, "Spectrapen", MessageBoxButtons.OK, MessageBoxIcon.Error)));
                     log.Error(uriFail);
                     continue;
                 }
                 catch (IOException streamFail)
                 {
-                    Invoke(new MethodInvoker(() => System.Windows.Forms.MessageBox.Show(streamFail.Message.ToString(), "Spectrapen", MessageBoxButtons.OK, MessageBoxIcon.Error)));
+                    Invoke(new MethodInvoker(() => System.Windows.Forms.MessageBox.Show(streamFail.Message, "Spectrapen", MessageBoxButtons.OK, MessageBoxIcon.Error)));
                     log.Error(streamFail);
                     continue;
                 }
                 catch (Exception fail)
                 {
-                    Invoke(new MethodInvoker(() => System.Windows.Forms.MessageBox.Show(fail.Message.ToString(), "Spectrapen", MessageBoxButtons.OK, MessageBoxIcon.Error)));
+                    Invoke(new MethodInvoker(() => System.Windows.Forms.MessageBox.Show(fail.Message, "Spectrapen", MessageBoxButtons.OK, MessageBoxIcon.Error)));
                     log.Error(fail);
                     continue;
                 }
@@ -975,7 +972,7 @@ namespace SpectraPen.Form
         /// normal validation is still refused. The handler is added to a process-wide static event
         /// and therefore applies to every request in the process.
         /// </summary>
-        public bool AcceptAllCertifications(object sender, System.Security.Cryptography.X509Certificates.X509Certificate certification, System.Security.Cryptography.X509Certificates.X509Chain chain, SslPolicyErrors sslPolicyErrors)
+        public bool AcceptValidCertificates(object sender, System.Security.Cryptography.X509Certificates.X509Certificate certification, System.Security.Cryptography.X509Certificates.X509Chain chain, SslPolicyErrors sslPolicyErrors)
         {
             return sslPolicyErrors == SslPolicyErrors.None;
         }
@@ -1058,9 +1055,9 @@ namespace SpectraPen.Form
         {
             if (e.Error != null)
             {
-                System.Windows.Forms.MessageBox.Show(dialogP, e.Error.Message, "Spectrapen", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                System.Windows.Forms.MessageBox.Show(dialogParse, e.Error.Message, "Spectrapen", MessageBoxButtons.OK, MessageBoxIcon.Information);
                 log.Error(e.Error.Message);
-                dialogP.Hide();
+                dialogParse.Hide();
                 return;
             }
 
@@ -1079,11 +1076,11 @@ namespace SpectraPen.Form
             }
             catch (Exception finish)
             {
-                System.Windows.Forms.MessageBox.Show(dialogP, finish.Message, "Spectrapen", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                System.Windows.Forms.MessageBox.Show(dialogParse, finish.Message, "Spectrapen", MessageBoxButtons.OK, MessageBoxIcon.Information);
             }
             finally
             {
-                dialogP.Hide();
+                dialogParse.Hide();
                 UpdateControls();
             }
         }
@@ -1100,7 +1097,7 @@ namespace SpectraPen.Form
         }
 
         /// <summary>
-        /// Unlike the parse path, the view is put on the page before loading. dialogL is passed in
+        /// Unlike the parse path, the view is put on the page before loading. dialogLoad is passed in
         /// so the view can use the progress dialog while reading the file.
         /// </summary>
         private TabPage LoadSpectrumView(Arguments arg, BackgroundWorker worker, DoWorkEventArgs e)
@@ -1113,7 +1110,7 @@ namespace SpectraPen.Form
             Check(worker, e);
             arg.Page.Controls.Add(spectrumView);
             Check(worker, e);
-            spectrumView.LoadFromFile(dialogL, arg.Name);
+            spectrumView.LoadFromFile(dialogLoad, arg.Name);
             Check(worker, e);
             return arg.Page;
         }
@@ -1131,7 +1128,7 @@ namespace SpectraPen.Form
         {
             if (e.Error != null)
             {
-                this.dialogL.Hide();                
+                this.dialogLoad.Hide();                
                 System.Windows.Forms.MessageBox.Show(e.Error.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 log.Error(e.Error);
                 return;
@@ -1149,7 +1146,7 @@ namespace SpectraPen.Form
             }
             finally
             {
-                this.dialogL.Hide();
+                this.dialogLoad.Hide();
                 UpdateControls();
             }
         }
@@ -1163,7 +1160,7 @@ namespace SpectraPen.Form
             {
                 if (backgroundWorkerLoad.IsBusy)
                 {
-                    this.dialogL.ChangeLabel = "Canceling..";
+                    this.dialogLoad.ChangeLabel = "Canceling..";
                     backgroundWorkerLoad.CancelAsync();
                 }
             }
@@ -1171,7 +1168,7 @@ namespace SpectraPen.Form
             {
                 if (backgroundWorkerParse.IsBusy)
                 {
-                    this.dialogP.ChangeLabel = "Canceling..";
+                    this.dialogParse.ChangeLabel = "Canceling..";
                     backgroundWorkerParse.CancelAsync();
                 }
             }
@@ -1179,7 +1176,7 @@ namespace SpectraPen.Form
             {
                 if (backgroundWorkerSend.IsBusy)
                 {
-                    this.dialogS.ChangeLabel = "Canceling..";
+                    this.dialogSend.ChangeLabel = "Canceling..";
                     backgroundWorkerSend.CancelAsync();
                 }
             }
@@ -1200,12 +1197,12 @@ namespace SpectraPen.Form
         {
             if (e.Error != null)
             {
-                this.dialogS.Hide();
-                System.Windows.Forms.MessageBox.Show(e.Error.Message.ToString());
+                this.dialogSend.Hide();
+                System.Windows.Forms.MessageBox.Show(e.Error.Message);
                 log.Error(e.Error);
                 return;
             }
-            this.dialogS.Hide();
+            this.dialogSend.Hide();
             return;
         }
 
@@ -1215,8 +1212,8 @@ namespace SpectraPen.Form
         /// </summary>
         private void onlineControlToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            var obj = (ToolStripMenuItem)sender;
-            if (obj.Checked)
+            var menuItem = (ToolStripMenuItem)sender;
+            if (menuItem.Checked)
             {
                 if (!CheckOC())
                 {
@@ -1238,15 +1235,15 @@ namespace SpectraPen.Form
             }
         }
 
-        private void BuildAsync(IO FIO)
+        private void BuildAsync(IO io)
         {
             if (InvokeRequired)
             {
-                Invoke(new MethodInvoker(() => BuildAsync(FIO)));
+                Invoke(new MethodInvoker(() => BuildAsync(io)));
                 return;
             }
 
-            Build(FIO);
+            Build(io);
         }
 
         /// <summary>
@@ -1254,7 +1251,7 @@ namespace SpectraPen.Form
         /// plus 130 by 160 for the side buttons, menu and status bar; a 700 by 400 view gives 830
         /// by 560. On failure the menu check is cleared so it matches the missing tab.
         /// </summary>
-        private void Build(IO fIO)
+        private void Build(IO io)
         {
 
             XmlExtension extension = null;
@@ -1263,14 +1260,12 @@ namespace SpectraPen.Form
             {
                 if (string.IsNullOrEmpty(this.onlineViewXml))
                 {
-                    var xml = PerformOC.SPC(FIO, "OC");
+                    var xml = Command.SPC(FIO, "OC");
                     onlineViewXml = (string)xml[0];
                 }
-                var xmlFile = onlineViewXml;
+                extension = new XmlExtension(onlineViewXml);
 
-                extension = new XmlExtension(xmlFile);
-
-                view = new OnlineView(fIO);
+                view = new OnlineView(io);
 
                 view = view.Build(extension, ListSeparator);
 
