@@ -90,9 +90,7 @@ namespace SpectraPen
             key.Close();
 
             // This throws unless the stored string is exactly one character long.
-            char readValue = Convert.ToChar(read);
-
-            return readValue;
+            return Convert.ToChar(read);
         }
     }
 }

@@ -25,12 +25,12 @@ namespace SpectraPen.Data
         private static readonly ILog log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         /// <summary>
-        /// Constants of irradiance.
+        /// Constants of spectrum.
         /// </summary>
         public double[] SConst = new double[] { 0.0, 1, 0.0, 0.0, 0.0, 0.0 };
 
         /// <summary>
-        /// Constants of spectrum.
+        /// Constants of irradiance.
         /// </summary>
         public double[] IConst = new double[] { 0.00066749, -0.063284, 0.0019865, -3.1659e-05, 2.7552e-07, -1.3186e-09, 3.2679e-12, -3.2824e-15 };
 
@@ -441,8 +441,8 @@ namespace SpectraPen.Data
             DateTime time = default(DateTime);
             MeasureData = new List<Spectrum>();
 
-            Spectrum tmpSpectrum = null;
-            GpsItem tmpGps = null;
+            Spectrum pendingSpectrum = null;
+            GpsItem pendingGps = null;
 
             while (!reader.Eof())
             {
@@ -454,11 +454,11 @@ namespace SpectraPen.Data
                         ReadDeviceInfoV2(reader);
                         break;
                     case 0x1:
-                        if (tmpSpectrum != null)
+                        if (pendingSpectrum != null)
                         {
-                            StoreSpectrum(tmpSpectrum, tmpGps);
-                            tmpSpectrum = null;
-                            tmpGps = null;
+                            StoreSpectrum(pendingSpectrum, pendingGps);
+                            pendingSpectrum = null;
+                            pendingGps = null;
                         }
                         break;
 
@@ -495,7 +495,7 @@ namespace SpectraPen.Data
                             // Only the low 16 bits of each stored value are kept.
                             data[i] = (ushort)reader.ReadInt32();
                         }
-                        tmpSpectrum = new Spectrum(time, type, name, (ushort)integrationTime, darkCurrent, reference, data.ToArray());
+                        pendingSpectrum = new Spectrum(time, type, name, (ushort)integrationTime, darkCurrent, reference, data.ToArray());
                         break;
 
                     case 0x4://gps
@@ -503,9 +503,9 @@ namespace SpectraPen.Data
                         // passes to GpsData.
                         double latitude = reader.ReadDouble();
                         double longitude = reader.ReadDouble();
-                        tmpGps = new GpsItem(time, Garmin.ToLongitude(longitude), Garmin.ToLatitude(latitude));
+                        pendingGps = new GpsItem(time, Garmin.ToLongitude(longitude), Garmin.ToLatitude(latitude));
                         // Every GPS fix goes into Gps, even if no spectrum follows it.
-                        Gps.Add(tmpGps);
+                        Gps.Add(pendingGps);
                         break;
                     // Temperature (4 bytes) and power (12 bytes) are read only to move past their
                     // payloads; their values are thrown away.
@@ -525,9 +525,9 @@ namespace SpectraPen.Data
             }
 
             // The last spectrum has no 1 marker after it, so it is stored here.
-            if (tmpSpectrum != null)
+            if (pendingSpectrum != null)
             {
-                StoreSpectrum(tmpSpectrum, tmpGps);
+                StoreSpectrum(pendingSpectrum, pendingGps);
             }
 
             // Version 2 files hold no indexes or descriptions. Indexes are numbered from 1 in file
@@ -581,16 +581,16 @@ namespace SpectraPen.Data
             {
                 for (int i = 0; i < count; i++)
                 {
-                    int tmp = reader.ReadInt32();
+                    int index = reader.ReadInt32();
                     // int.MinValue marks a missing index, so a real index of int.MinValue cannot
                     // be stored.
-                    if (tmp == int.MinValue)
+                    if (index == int.MinValue)
                     {
                         Index[i] = null;
                     }
                     else
                     {
-                        Index[i] = tmp;
+                        Index[i] = index;
                     }
                 }
             }
@@ -674,8 +674,8 @@ namespace SpectraPen.Data
                             break;
                         case FieldID.ReflectanceSpectrum:
                             offsetList.Add((int)(reader.BaseStream.Position - 1));
-                            Spectrum reflexData = new Spectrum(time, reader, offsetList, Spectrum.TypeID.Unknown);
-                            measureData.Add(reflexData);
+                            Spectrum reflectanceData = new Spectrum(time, reader, offsetList, Spectrum.TypeID.Unknown);
+                            measureData.Add(reflectanceData);
                             break;
                         case FieldID.Gps:
                             GpsItem gps = new GpsItem(time, reader);

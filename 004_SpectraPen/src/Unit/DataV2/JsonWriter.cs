@@ -22,17 +22,17 @@ namespace SpectraPen.Unit.DataV2
 
             sb.Append(@"""spectrum"":" + "[");
 
-            bool flag = true;
+            bool first = true;
             foreach (var item in rawData.SpecList)
             {
                 // Only Scope and Transmittance spectra are exported.
                 if (item.TypeID == TypeID.Scope || item.TypeID == TypeID.Transmittance)
                 {
-                    // flag holds back the comma before the first element.
-                    if (!flag)
+                    // first holds back the comma before the first element.
+                    if (!first)
                         sb.Append(',');
                     else
-                        flag = false;
+                        first = false;
 
                     sb.Append(item.ToJSON());
                 }
@@ -42,13 +42,13 @@ namespace SpectraPen.Unit.DataV2
 
             sb.Append(@"""flashdata"":" + "[");
 
-            flag = true;
+            first = true;
             foreach (var item in rawData.FlashList)
             {
-                if (!flag)
+                if (!first)
                     sb.Append(',');
                 else
-                    flag = false;
+                    first = false;
 
                 sb.Append(item.ToJSON());
             }
