@@ -73,7 +73,7 @@ namespace SpectraPen.Unit
                 if (data.MeasureData[i].ID != Spectrum.TypeID.RAW && data.MeasureData[i].ID != Spectrum.TypeID.DARK)
                     break;
 
-                if (!PointToSomewhere(map, data.MeasureData[i]))
+                if (!IsPointedTo(map, data.MeasureData[i]))
                 {
                     // A removed RAW leaves the map too, so its DARK no longer counts as used.
                     map.Remove(data.MeasureData[i]);
@@ -86,7 +86,7 @@ namespace SpectraPen.Unit
         /// A DARK counts as used when some entry's first slot is it. A RAW counts as used when some
         /// entry's second slot is it. Any other type is never reported as used.
         /// </summary>
-        private bool PointToSomewhere(Dictionary<Spectrum, Spectrum[]> map, Spectrum spec)
+        private bool IsPointedTo(Dictionary<Spectrum, Spectrum[]> map, Spectrum spec)
         {
             bool points = false;
 
@@ -131,25 +131,25 @@ namespace SpectraPen.Unit
                     continue;
                 if (item.ID == Spectrum.TypeID.RAW)
                 {
-                    var tmp = new Spectrum[1];
+                    var targets = new Spectrum[1];
                     var dark = item.DarkCurrent;
                     if (dark > -1)
-                        tmp[0] = data.MeasureData[dark];                         
-                    map.Add(item, tmp);
+                        targets[0] = data.MeasureData[dark];                         
+                    map.Add(item, targets);
                 }
                 else
                 {
-                    var tmp = new Spectrum[2];
+                    var targets = new Spectrum[2];
                     var dark = item.DarkCurrent;
                     var reference = item.Reference;
 
                     if (dark > -1)
-                        tmp[0] = data.MeasureData[dark]; 
+                        targets[0] = data.MeasureData[dark]; 
 
                     if (reference > -1)
-                        tmp[1] = data.MeasureData[reference]; 
+                        targets[1] = data.MeasureData[reference]; 
                     
-                    map.Add(item, tmp);
+                    map.Add(item, targets);
                 }
             }
             return map;

@@ -32,15 +32,15 @@ namespace SpectraPen.Unit.DataV2
         public static TimeData GetTimeData(BinaryReader reader, RawDataV2 rawData)
         {
             //Year (Bit 26-31), Day (Bit 21-25), Hour (Bit 16-20), Month (Bit 12-15), Min (Bit 6-11), Sec (Bit 0-5)
-            uint delay = reader.ReadUInt32();
+            uint packed = reader.ReadUInt32();
             DateTime time;
             int milisec = 0;
-            int sec = (int)(delay & 0x3f);
-            int min = (int)(delay >> 6) & 0x3f;
-            int month = (int)(delay >> 12) & 0x0f;
-            int hour = (int)(delay >> 16) & 0x1f;
-            int day = (int)(delay >> 21) & 0x1f;
-            int year = (int)(delay >> 26) & 0x3f;
+            int sec = (int)(packed & 0x3f);
+            int min = (int)(packed >> 6) & 0x3f;
+            int month = (int)(packed >> 12) & 0x0f;
+            int hour = (int)(packed >> 16) & 0x1f;
+            int day = (int)(packed >> 21) & 0x1f;
+            int year = (int)(packed >> 26) & 0x3f;
             try
             {
                 time = new DateTime(year + 2000, month, day, hour, min, sec, milisec);
@@ -174,7 +174,7 @@ namespace SpectraPen.Unit.DataV2
         /// </summary>
         static private void CorrectIndex(SpectrumData spectrum, List<int> addrList)
         {
-            bool sucess;
+            bool found;
             int j;
 
             if (spectrum.DarkCurrent == 0)
@@ -183,17 +183,17 @@ namespace SpectraPen.Unit.DataV2
             }
             else
             {
-                sucess = false;
+                found = false;
                 for (j = 0; j < addrList.Count; j++)
                 {
                     if (spectrum.DarkCurrent == addrList[j])
                     {
                         spectrum.SetDarkCurrent(j);
-                        sucess = true;
+                        found = true;
                         break;
                     }
                 }
-                if (!sucess)
+                if (!found)
                 {
                     throw new Exception("Unknown address DarkCurrent");
                 }
@@ -205,18 +205,18 @@ namespace SpectraPen.Unit.DataV2
             }
             else
             {
-                bool succes = false;
+                found = false;
                 for (int i = 0; i < addrList.Count; i++)
                 {
                     if (spectrum.Reference == addrList[i])
                     {
                         spectrum.SetReference(i);
-                        succes = true;
+                        found = true;
                         break;
                     }
                 }
 
-                if (!succes)
+                if (!found)
                 {
                     throw new Exception("Unknown address Reference");
                 }

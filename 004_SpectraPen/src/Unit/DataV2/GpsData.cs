@@ -38,10 +38,10 @@ namespace SpectraPen.Unit.DataV2
             : base(4, rawData)
         {
             double lat = latitude.IGpsCoorToDouble();
-            double log = longitude.IGpsCoorToDouble();
+            double lon = longitude.IGpsCoorToDouble();
 
             Latitude = new GpsLatitude(lat);
-            Longitude = new GpsLongitude(log);
+            Longitude = new GpsLongitude(lon);
         }
 
         /// <summary>
@@ -56,7 +56,7 @@ namespace SpectraPen.Unit.DataV2
 
         public override string ToString()
         {
-            return string.Format("{0}  {1}", Latitude.ToString(), Longitude.ToString());
+            return string.Format("{0}  {1}", Latitude, Longitude);
         }
 
         public class GpsLongitude : IGpsCoor
@@ -132,7 +132,7 @@ namespace SpectraPen.Unit.DataV2
         /// </summary>
         public static Measurement FindNearest(this GpsData gps, DateTime gpsTime, List<Measurement> measurements)
         {
-            TimeSpan spaceTime = new TimeSpan(0, 5, 0);
+            TimeSpan maxDelta = new TimeSpan(0, 5, 0);
 
             var position = Find(0, measurements.Count - 1, gpsTime, measurements);
 
@@ -145,7 +145,7 @@ namespace SpectraPen.Unit.DataV2
                 else
                     deltaTime = measurements[position].Time - gpsTime;
 
-                if (deltaTime < spaceTime)
+                if (deltaTime < maxDelta)
                     return measurements[position];
             }
 
@@ -282,10 +282,10 @@ namespace SpectraPen.Unit.DataV2
                         double lon = double.Parse(pt.Attributes["lon"].InnerText, CultureInfo.InvariantCulture.NumberFormat);
 
                         var latitude = Garmin.ToLatitude(lat);
-                        var tudegram = Garmin.ToLongitude(lon);
+                        var longitude = Garmin.ToLongitude(lon);
 
                         // Parsed fixes have no owning raw data.
-                        var gps = new GpsTimeData(time, latitude, tudegram, null);
+                        var gps = new GpsTimeData(time, latitude, longitude, null);
 
                         data.Add(gps);
                     }
@@ -317,20 +317,20 @@ namespace SpectraPen.Unit.DataV2
 
                 // invert endian
                 // longitude & latitude is big-endian
-                uint num = BitConverter.ToUInt32(buffer, pos);
+                uint coordinate = BitConverter.ToUInt32(buffer, pos);
                 pos += 4;
-                num = num.Swap();
-                GpsData.GpsLongitude dx = EverMore11.ToLongitude(num);
-                num = BitConverter.ToUInt32(buffer, pos);
+                coordinate = coordinate.Swap();
+                GpsData.GpsLongitude longitude = EverMore11.ToLongitude(coordinate);
+                coordinate = BitConverter.ToUInt32(buffer, pos);
                 pos += 4;
-                num = num.Swap();
-                GpsData.GpsLatitude dLat = EverMore11.ToLatitude(num);
+                coordinate = coordinate.Swap();
+                GpsData.GpsLatitude latitude = EverMore11.ToLatitude(coordinate);
 
                 // reservation, 32 bits
                 pos += 4;
                 // The argument order is latitude first, even though longitude comes first in the
                 // record.
-                var gpsValue = new GpsTimeData(t, dLat, dx, null);
+                var gpsValue = new GpsTimeData(t, latitude, longitude, null);
 
                 log.InfoFormat("time:{0} gps:{1}", gpsValue.Time, gpsValue);
                 data.Add(gpsValue);
@@ -344,7 +344,7 @@ namespace SpectraPen.Unit.DataV2
         /// </summary>
         private static List<GpsTimeData> parseEverMore(byte[] buffer, ref int pos)
         {
-            var datas = new List<GpsTimeData>();
+            var data = new List<GpsTimeData>();
 
             while (pos < buffer.Length)
             {
@@ -354,29 +354,29 @@ namespace SpectraPen.Unit.DataV2
 
                 // end of recorded data
                 if (time == 0xFFFFFFFF)
-                    return datas;
+                    return data;
 
                 var t = EverMore.ToTime(time);
 
                 // invert endian
-                uint num = BitConverter.ToUInt32(buffer, pos);
+                uint coordinate = BitConverter.ToUInt32(buffer, pos);
                 pos += 4;
-                num = num.Swap();
-                var dx = EverMore.ToLongitude(num);
-                num = BitConverter.ToUInt32(buffer, pos);
+                coordinate = coordinate.Swap();
+                var longitude = EverMore.ToLongitude(coordinate);
+                coordinate = BitConverter.ToUInt32(buffer, pos);
                 pos += 4;
-                num = num.Swap();
-                var dLat = EverMore.ToLatitude(num);
+                coordinate = coordinate.Swap();
+                var latitude = EverMore.ToLatitude(coordinate);
 
                 // reservation, 32 bits
                 pos += 4;
-                var gpsValue = new GpsTimeData(t, dLat, dx, null);
+                var gpsValue = new GpsTimeData(t, latitude, longitude, null);
 
                 log.InfoFormat("time:{0} gps:{1}", gpsValue.Time, gpsValue);
-                datas.Add(gpsValue);
+                data.Add(gpsValue);
             }
 
-            return datas;
+            return data;
         }
 
         /// <summary>
@@ -385,16 +385,16 @@ namespace SpectraPen.Unit.DataV2
         /// </summary>
         private static GpsID ParseID(byte[] buffer, ref int pos)
         {
-            int n = 0; // argv length
+            int nameLength = 0;
             // format '\0'
             for (var i = 0; i < 16; i++)
                 if (buffer[i] == 0x00)
                 {
-                    n = i;
+                    nameLength = i;
                     break;
                 }
 
-            string fileHead = System.Text.Encoding.ASCII.GetString(buffer, 0, n);
+            string fileHead = System.Text.Encoding.ASCII.GetString(buffer, 0, nameLength);
 
             pos += 16;
             log.InfoFormat("file id is {0}", fileHead);
