@@ -115,7 +115,7 @@ namespace Tests
             typeof(RawDataV2).GetMethod("AddMeasurement", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .Invoke(data, new object[] { DateTime.Now, new FlashData(FlashData.FlashType.Reflectance, 500, 600, 100, 100, 0, 50, data) });
             Assert.Equal(JTokenType.Null, JObject.Parse(data.FlashList[0].ToJSON())["result"].Type);
-            var old = new SpectraPen.Data.FlashMeasure { Type = SpectraPen.Data.FlashMeasure.Typ.Reflectance, RefBackground = 100, Refrence = 100, Value = 50 };
+            var old = new SpectraPen.Data.FlashMeasure { Type = SpectraPen.Data.FlashMeasure.Typ.Reflectance, RefBackground = 100, Reference = 100, Value = 50 };
             Assert.Equal(JTokenType.Null, JObject.Parse(old.ToJSON())["result"].Type);
 
             var text = new StringWriter();

@@ -17,7 +17,7 @@ namespace SpectraPen.Data
         /// <summary>
         /// Reference.
         /// </summary>
-        public ushort Refrence = 0;
+        public ushort Reference = 0;
         /// <summary>
         /// Background.
         /// </summary>
@@ -97,7 +97,7 @@ namespace SpectraPen.Data
         }
 
         /// <summary>
-        /// Reflectance is (Value - Background) / (Refrence - RefBackground); (900 - 100) / (1100 -
+        /// Reflectance is (Value - Background) / (Reference - RefBackground); (900 - 100) / (1100 -
         /// 100) prints "0.800". Fluorescence is Value - Background printed with three decimals, so
         /// 800 prints "800.000". The ushort fields are promoted to int before subtracting, so 50 -
         /// 100 gives -50 rather than wrapping.
@@ -110,7 +110,7 @@ namespace SpectraPen.Data
                     double value = 0;
                     try
                     {
-                        value = (double)(Value - Background) / (double)(Refrence - RefBackground);
+                        value = (double)(Value - Background) / (double)(Reference - RefBackground);
                     }
                     catch 
                     { 
@@ -139,7 +139,7 @@ namespace SpectraPen.Data
             Light = (ushort)(reader.ReadInt16());
             Emission = (ushort)(reader.ReadInt16());
             RefBackground = (ushort)(reader.ReadInt16());
-            Refrence = (ushort)(reader.ReadInt16());
+            Reference = (ushort)(reader.ReadInt16());
             Background = (ushort)(reader.ReadInt16());
             Value = (ushort)(reader.ReadInt16());
         }
@@ -170,14 +170,12 @@ namespace SpectraPen.Data
         {
             // ToBinary keeps the DateTime Kind. FromBinary returns a local time in the reading
             // machine's time zone.
-            long utcTime = Time.ToBinary();
-            writer.Write(utcTime);
+            writer.Write(Time.ToBinary());
         }
 
         private void ReadTime(BinaryReader reader)
         {
-            long utcTime = reader.ReadInt64();
-            Time = DateTime.FromBinary(utcTime);
+            Time = DateTime.FromBinary(reader.ReadInt64());
         }
 
         private void WriteData(BinaryWriter writer)
@@ -186,7 +184,7 @@ namespace SpectraPen.Data
             writer.Write(Light);
             writer.Write(Emission);
             writer.Write(RefBackground);
-            writer.Write(Refrence);
+            writer.Write(Reference);
             writer.Write(Background);
             writer.Write(Value);
         }
@@ -197,7 +195,7 @@ namespace SpectraPen.Data
             Light = (ushort)(reader.ReadInt16());
             Emission = (ushort)(reader.ReadInt16());
             RefBackground = (ushort)(reader.ReadInt16());
-            Refrence = (ushort)(reader.ReadInt16());
+            Reference = (ushort)(reader.ReadInt16());
             Background = (ushort)(reader.ReadInt16());
             Value = (ushort)(reader.ReadInt16());
         }

@@ -30,13 +30,13 @@ namespace SpectraPen.Data
                 if (globalItem.TypeID != TypeID.ScopeTime)
                     continue;
 
-                int sortIndex = 0;
+                int columnIndex = 0;
                 var row = NewRow();
                 // The fixed leading columns are index, time and name, plus GPS when existGps is
                 // set. Formula columns are addressed by abbreviation.
-                row[sortIndex++] = globalItem.MeasureIndex;
-                row[sortIndex++] = globalItem.GetTime().ToString();
-                row[sortIndex++] = (string.IsNullOrEmpty(globalItem.Name) ? 
+                row[columnIndex++] = globalItem.MeasureIndex;
+                row[columnIndex++] = globalItem.GetTime().ToString();
+                row[columnIndex++] = (string.IsNullOrEmpty(globalItem.Name) ? 
                     string.Empty : 
                     globalItem.Name);
 
@@ -44,7 +44,7 @@ namespace SpectraPen.Data
                 {
                     var gpsData = globalItem.GetGPS();
 
-                    row[sortIndex++] = gpsData != null ? gpsData.ToString() : string.Empty;
+                    row[columnIndex++] = gpsData != null ? gpsData.ToString() : string.Empty;
                 }
 
                 // The dictionary indexer throws if the spectrum or its "Irradiance" result was

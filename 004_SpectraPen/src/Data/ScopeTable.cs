@@ -28,13 +28,13 @@ namespace SpectraPen.Data
                 if (globalItem.TypeID == TypeID.Dark || globalItem.TypeID == TypeID.Reference)
                     continue;
 
-                int sortIndex = 0;
+                int columnIndex = 0;
                 var row = NewRow();
                 // The fixed leading columns are index, time and name, plus GPS when existGps is
                 // set.
-                row[sortIndex++] = globalItem.MeasureIndex;
-                row[sortIndex++] = globalItem.GetTime().ToString();
-                row[sortIndex++] = (string.IsNullOrEmpty(globalItem.Name) ? 
+                row[columnIndex++] = globalItem.MeasureIndex;
+                row[columnIndex++] = globalItem.GetTime().ToString();
+                row[columnIndex++] = (string.IsNullOrEmpty(globalItem.Name) ? 
                     string.Empty : 
                     globalItem.Name);
 
@@ -42,7 +42,7 @@ namespace SpectraPen.Data
                 {
                     var gpsData = globalItem.GetGPS();
 
-                    row[sortIndex++] = gpsData != null ? gpsData.ToString() : string.Empty;
+                    row[columnIndex++] = gpsData != null ? gpsData.ToString() : string.Empty;
                 }
 
                 // The dictionary indexer throws if the spectrum or its "Scope" result was never

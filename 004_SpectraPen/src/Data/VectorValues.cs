@@ -229,13 +229,13 @@ namespace SpectraPen.Data
             if (sNumber.Contains(separator))
             {
                 var splitNumber = sNumber.Split(separator);
-                return Convert.ToInt16(splitNumber[1].Length);
+                return splitNumber[1].Length;
             }
 
             return 0;
         }
 
-        public static int DeciamlNumbersCount(double number)
+        public static int DecimalNumbersCount(double number)
         {
             int countDecimal = 0;
             // Counts digits in the double's default text. Exponent text such as 1E-05 has no
@@ -254,7 +254,7 @@ namespace SpectraPen.Data
         /// <summary>
         /// True only when xvalue lies strictly between the first and last entries of xarray.
         /// </summary>
-        public bool CheckIterpolationValue(double xvalue, double[] xarray)
+        public bool CheckInterpolationValue(double xvalue, double[] xarray)
         {
             bool result = true;
 

@@ -152,7 +152,7 @@ namespace SpectraPen.Data.ExportClasses
         /// </summary>
         public static double RoundToOneDecimal(this double value)
         {
-            return Math.Round(value * 10) / (double)10;
+            return Math.Round(value * 10) / 10.0;
         }
     }
 }

@@ -138,7 +138,7 @@ namespace SpectraPen.Unit.DataV2
             foreach (var flash in old.FlashData ?? new List<FlashMeasure>())
             {
                 data.AddMeasurement(flash.Time, new FlashData((FlashData.FlashType)flash.Type, flash.Light, flash.Emission,
-                    flash.RefBackground, flash.Refrence, flash.Background, flash.Value, data));
+                    flash.RefBackground, flash.Reference, flash.Background, flash.Value, data));
                 data.AddGps(flash.Gps);
             }
             data.MarkSaved();

@@ -287,7 +287,7 @@ namespace SpectraPen.Unit.Data.ExportClasses
                     values[elementIndex] = new double[series[index].Points.Count];
 
                     for (int spec = 0; spec < values[elementIndex].Length; spec++)
-                        values[elementIndex][spec] = (double)series[index].Points[spec].YValues[0];
+                        values[elementIndex][spec] = series[index].Points[spec].YValues[0];
 
                     elementIndex++;
                 }

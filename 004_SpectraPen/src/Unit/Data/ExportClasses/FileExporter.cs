@@ -99,10 +99,9 @@ namespace SpectraPen.Unit.Data.ExportClasses
                                     worksheet.Cells["A1"].LoadFromText(worksheetText, excelTextFormat);
 
                                     //Format date time row
-                                    const int DATE_TIME_LOOKUP_TOP_ROWS = 10;
                                     // Checks column A of rows 1 to 9 only and formats the first
                                     // row whose label starts with "Time"; a number there is no label.
-                                    for (int rowIndex = 1; rowIndex < DATE_TIME_LOOKUP_TOP_ROWS; rowIndex++)
+                                    for (int rowIndex = 1; rowIndex < ExcelExportSettings.DATE_TIME_LOOKUP_TOP_ROWS; rowIndex++)
                                     {
                                         string rowName = worksheet.GetValue(rowIndex, 1) as string;
                                         if (!string.IsNullOrEmpty(rowName) && rowName.StartsWith(ExcelExportSettings.DATE_TIME_ROW))

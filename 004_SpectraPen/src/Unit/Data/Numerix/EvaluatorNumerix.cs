@@ -88,7 +88,7 @@ namespace SpectraPen.Unit.Data.Numerix
                     // Any other error is logged. Either way, the remaining formulas are still
                     // evaluated.
                     double value = (double)item.ParameterFormula.Eval(context);
-                    result.Add(value, SpectraPen.Data.VectorValues.DeciamlNumbersCount(value), item.Parameter);
+                    result.Add(value, SpectraPen.Data.VectorValues.DecimalNumbersCount(value), item.Parameter);
                 }
                 catch (VariableException) { }
                 catch (Exception e)

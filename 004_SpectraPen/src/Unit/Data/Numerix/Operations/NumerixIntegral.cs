@@ -29,7 +29,7 @@ namespace SpectraPen.Unit.Data.Numerix.Operations
 
         public override SpecialFunction Function
         {
-            get { return default(SpecialFunction); }
+            get { return SpecialFunction.None; }
         }
 
         public override object Eval(object[] args)
