@@ -19,10 +19,10 @@ namespace SpectraPen.Unit.DataV2
 
         public override void ToBinary(System.IO.BinaryWriter writer)
         {
-            writer.Write((int)6);
-            writer.Write((float)XAcceleration);
-            writer.Write((float)YAcceleration);
-            writer.Write((float)ZAcceleration);
+            writer.Write(6);
+            writer.Write(XAcceleration);
+            writer.Write(YAcceleration);
+            writer.Write(ZAcceleration);
         }
     }
 }

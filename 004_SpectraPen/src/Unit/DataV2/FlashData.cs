@@ -43,7 +43,7 @@ namespace SpectraPen.Unit.DataV2
 
         public override void ToBinary(System.IO.BinaryWriter writer)
         {
-            writer.Write((int)100);
+            writer.Write(100);
             writer.Write((byte)Type);
             writer.Write(Light);
             writer.Write(Emission);

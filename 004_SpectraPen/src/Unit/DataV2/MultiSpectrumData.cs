@@ -62,41 +62,41 @@ namespace SpectraPen.Unit.DataV2
         {
             IReadOnlyList<SpectrumData> spectrumDatas = Owner.GetAllSpectrums();
 
-            double[] Temp = new double[Data.Length];
+            double[] values = new double[Data.Length];
 
-            for (int i = 0; i < Temp.Length; i++)
-                Temp[i] = Data[i];
+            for (int i = 0; i < values.Length; i++)
+                values[i] = Data[i];
 
             switch (type)
             {
                 case TypeID.ScopeTime:
                 case TypeID.Reference:
                     if (DarkCurrent >= 0)
-                        Temp.Substract(spectrumDatas[DarkCurrent].Data);
+                        values.Subtract(spectrumDatas[DarkCurrent].Data);
                     break;
                 case TypeID.Scope:
                     if (DarkCurrent >= 0)
-                        Temp.Substract(spectrumDatas[DarkCurrent].Data);
+                        values.Subtract(spectrumDatas[DarkCurrent].Data);
                     break;
                 case TypeID.Transmittance:
                     if (DarkCurrent >= 0)
-                        Temp.Substract(spectrumDatas[DarkCurrent].Data);
+                        values.Subtract(spectrumDatas[DarkCurrent].Data);
 
                     if (Reference >= 0)
-                        Temp.Divide(spectrumDatas[Reference].ToArray(TypeID.Scope));
+                        values.Divide(spectrumDatas[Reference].ToArray(TypeID.Scope));
                     break;
                 case TypeID.Absorbance:
                     if (DarkCurrent >= 0)
-                        Temp.Substract(spectrumDatas[DarkCurrent].Data);
+                        values.Subtract(spectrumDatas[DarkCurrent].Data);
 
                     if (Reference >= 0)
-                        Temp.Divide(spectrumDatas[Reference].ToArray(TypeID.Scope));
+                        values.Divide(spectrumDatas[Reference].ToArray(TypeID.Scope));
 
-                    Temp.Apply((v) => v != 0 ? -Math.Log10(Math.Abs(v)) : 0);
+                    values.Apply((v) => v != 0 ? -Math.Log10(Math.Abs(v)) : 0);
                     break;
             }
 
-            return Temp;
+            return values;
         }
 
         private void ProcessData()
@@ -127,10 +127,10 @@ namespace SpectraPen.Unit.DataV2
         /// </summary>
         private void GenerateWaveLengths()
         {
-            int Count = 0;
+            int index = 0;
             for (int i = 0; i < sensorData.Length; i++)
                 for (int j = 0; j < sensorData[i].Data.Length; j++)
-                    waveLengths[Count++] = Owner.Wavelength(i, j);
+                    waveLengths[index++] = Owner.Wavelength(i, j);
         }
     }
 

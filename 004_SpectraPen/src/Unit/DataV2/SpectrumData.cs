@@ -141,22 +141,22 @@ namespace SpectraPen.Unit.DataV2
                 case TypeID.ScopeTime:
                 case TypeID.Reference:
                     if (DarkCurrent >= 0)
-                        res.Substract(spectrumDatas[DarkCurrent].Data);
+                        res.Subtract(spectrumDatas[DarkCurrent].Data);
                     break;
                 case TypeID.Scope:
                     if (DarkCurrent >= 0)
-                        res.Substract(spectrumDatas[DarkCurrent].Data);
+                        res.Subtract(spectrumDatas[DarkCurrent].Data);
                     break;
                 case TypeID.Transmittance:
                     if (DarkCurrent >= 0)
-                        res.Substract(spectrumDatas[DarkCurrent].Data);
+                        res.Subtract(spectrumDatas[DarkCurrent].Data);
 
                     if (Reference >= 0)
                         res.Divide(spectrumDatas[Reference].ToArray(TypeID.Scope));
                     break;
                 case TypeID.Absorbance:
                     if (DarkCurrent >= 0)
-                        res.Substract(spectrumDatas[DarkCurrent].Data);
+                        res.Subtract(spectrumDatas[DarkCurrent].Data);
 
                     if (Reference >= 0)
                         res.Divide(spectrumDatas[Reference].ToArray(TypeID.Scope));
@@ -213,34 +213,34 @@ namespace SpectraPen.Unit.DataV2
         public delegate double Proc(double value);
 
         /// <summary>
-        /// Works only over the shorter length, so extra entries in temp stay unchanged.
+        /// Works only over the shorter length, so extra entries in values stay unchanged.
         /// </summary>
-        public static void Substract(this double[] temp, int[] sub)
+        public static void Subtract(this double[] values, int[] sub)
         {
-            int len = System.Math.Min(temp.Length, sub.Length);
+            int len = System.Math.Min(values.Length, sub.Length);
 
             for (int i = 0; i < len; i++)
-                temp[i] = temp[i] - sub[i];
+                values[i] = values[i] - sub[i];
         }
 
         /// <summary>
         /// A zero divisor gives 0 instead of infinity. Entries past the shorter length stay
         /// unchanged.
         /// </summary>
-        public static void Divide(this double[] temp, double[] div)
+        public static void Divide(this double[] values, double[] div)
         {
-            int len = System.Math.Min(temp.Length, div.Length);
+            int len = System.Math.Min(values.Length, div.Length);
 
             for (int i = 0; i < len; i++)
-                temp[i] = (div[i] == 0 ? 0 : temp[i] /= div[i]);
+                values[i] = (div[i] == 0 ? 0 : values[i] / div[i]);
         }
 
-        public static void Apply(this double[] temp, Proc proc)
+        public static void Apply(this double[] values, Proc proc)
         {
-            int len = temp.Length;
+            int len = values.Length;
 
             for (int i = 0; i < len; i++)
-                temp[i] = proc(temp[i]);
+                values[i] = proc(values[i]);
         }
     }
 }
