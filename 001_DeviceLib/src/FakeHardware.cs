@@ -418,7 +418,6 @@ namespace DeviceLib
 
             type = (byte) Command.ValueID.Float;
             var value = (float) new Random().Next(10000, 50000);
-            countBytes = BitConverter.GetBytes(count);
             num = BitConverter.GetBytes(value);
 
             AddByte(type);
@@ -490,7 +489,6 @@ namespace DeviceLib
 
                 type = (byte) Command.ValueID.Float;
                 var value = (float) new Random().Next(10000, 50000);
-                countBytes = BitConverter.GetBytes(count);
                 num = BitConverter.GetBytes(value);
 
                 message.Add(type);
