@@ -382,7 +382,15 @@ namespace Tests
                 Assert.True(Ui.Pump(() => File.Exists(workbook) && new FileInfo(workbook).Length > 0));
                 Ui.Pump(() => false, 500);
                 using (var excel = new OfficeOpenXml.ExcelPackage(new FileInfo(workbook)))
+                {
                     Assert.Equal(7, excel.Workbook.Worksheets.Count);
+                    // Each line of the item's text is a row of its own, and the Time row is a date.
+                    var sheet = excel.Workbook.Worksheets["ComputedScope"];
+                    Assert.Equal("Time", sheet.Cells["A2"].Value);
+                    Assert.Equal("dd/mm/yyyy hh:mm:ss", sheet.Row(2).Style.Numberformat.Format);
+                    int s550 = Enumerable.Range(1, sheet.Dimension.End.Row).First(row => "S550".Equals(sheet.Cells[row, 1].Value));
+                    Assert.All(Enumerable.Range(2, 7), column => Assert.IsType<double>(sheet.Cells[s550, column].Value));
+                }
             });
         }
 

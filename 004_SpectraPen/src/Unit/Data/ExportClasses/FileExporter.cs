@@ -66,10 +66,11 @@ namespace SpectraPen.Unit.Data.ExportClasses
             {
                 try
                 {
-                    // The delimiter and the invariant culture must match what the items write, or
-                    // numbers would load as text or split wrongly.
+                    // The delimiter, the line end and the invariant culture must match what the
+                    // items write, or numbers would load as text or split wrongly.
                     ExcelTextFormat excelTextFormat = new ExcelTextFormat();
                     excelTextFormat.Delimiter = separator;
+                    excelTextFormat.EOL = Environment.NewLine;
                     excelTextFormat.Culture = System.Globalization.CultureInfo.InvariantCulture;
 
                     using (FileStream stream = File.Create(path))
