@@ -252,6 +252,10 @@ namespace Tests
                 Assert.Equal(250u, io.SPC("RITG")[0]);
                 Ui.Find<TextBox>(slider.Parent).Text = "99999999999";
                 Assert.Equal(250, slider.Value);
+                // A slider under a Set button has no command of its own: typing only moves it.
+                var start = Ui.Find<TrackBar>(view, "start");
+                Ui.Find<TextBox>(start.Parent).Text = "10";
+                Assert.Equal(10, start.Value);
                 Assert.Empty(ui.Dialogs);
             });
         }

@@ -51,12 +51,14 @@ namespace OnlineControl.Controls.FormControls {
     }
 
     /// <summary>
-    /// Value is assigned before writing so the device receives the new position; the changer is
-    /// passed on so its own listener can ignore the echo.
+    /// Value is assigned before writing so the device receives the new position; a slider under a
+    /// button has no SetCommand and is written by the button. The changer is passed on so its own
+    /// listener can ignore the echo.
     /// </summary>
     public void SetValue(int value, object changer) {
       Value = value;
-      SetValue();
+      if (SetCommand != null)
+        SetValue();
       InvokeValueChangedWithChanger(changer);
     }
 
